@@ -83,7 +83,7 @@ public abstract class AttachmentGraphics : MonoBehaviour
   {
     if (vectorLineWalls != null)
     {
-      VectrosityRendererInstance.DeRegisterVectrosityGameObject(new VectrosityRendererInstance.VectrosityRenderInfo(this.vectorLineWalls.name, WheelElements.kFunnelWalls));
+      VectrosityRendererInstance.DeRegisterVectrosityGameObject(new VectrosityRendererInstance.VectrosityRenderInfo(this.vectorLineWalls.name, WheelElements.kFunnelWalls, null));
       Vectrosity.VectorLine.Destroy(ref this.vectorLineWalls);
     }
   }

@@ -36,7 +36,7 @@ public class BallLauncher
     [SerializeField]
     private TextMesh livesTextMesh;
     [SerializeField]
-    private ObralinGame game;
+    private PotionaryGame game;
 	[SerializeField]
 	private int initialExtraBallCount;
 	[SerializeField]
@@ -73,16 +73,16 @@ public class BallLauncher
     public Text LivesText { set { livesText = value; } }
     public TextMesh LivesTextMesh { set { livesTextMesh = value; } }
 
-    public ObralinGame Game
+    public PotionaryGame Game
     {
         get
         {
             if (game == null)
             {
-                game = ObralinGame.Get;
+                game = PotionaryGame.Get;
                 if (game == null) // In some cases..
                 {
-                    game = FindObjectOfType<ObralinGame>();
+                    game = FindObjectOfType<PotionaryGame>();
                 }
             }
             return game;
@@ -151,11 +151,11 @@ public class BallLauncher
             ballSize = value > ballMinSize ? value : ballMinSize;
             for (int i = 0; i < activeballs.Count; i++)
 			{
-                activeballs[i].transform.localScale.Set(ballSize, ballSize, 0);
+                activeballs[i].transform.localScale = new Vector3(ballSize, ballSize, 0);
 			}
 			for (int i = 0; i < inActiveballs.Count; i++)
 			{
-                inActiveballs[i].transform.localScale.Set(ballSize, ballSize, 0);
+                inActiveballs[i].transform.localScale = new Vector3(ballSize, ballSize, 0);
             }
 		}
 	}
@@ -333,7 +333,7 @@ public class BallLauncher
 			Vector2 direction = Game.CoreFactory.CalculateLaunchDirection(transform.position);
 			// Speed is scaled by the ratio of the reference fixed timestep to the current one, so
 			// a larger physics step gives a smaller per-step velocity.
-			direction *= launchSpeed * (ObralinGame.Get.HighSpecFixedTimeStep / Time.fixedDeltaTime);
+			direction *= launchSpeed * (PotionaryGame.Get.HighSpecFixedTimeStep / Time.fixedDeltaTime);
 			newBall.Launch(direction);
 			GamePlayStatistics.GetInstance().ChallengeModeLifetime.BallLaunched++;
 			Messenger.SendEvent(Events.kBallLaunched, new EventData(newBall.ColourType));
@@ -345,14 +345,14 @@ public class BallLauncher
     public bool SelectBall(int ballIndex)
     {
         // For an out-of-range index, a default sprite is shown and false is returned.
-        if (ballIndex < 0 || ballIndex >= ObralinGame.Get.ProductAssets.Count)
+        if (ballIndex < 0 || ballIndex >= PotionaryGame.Get.ProductAssets.Count)
         {
             Ball.SprRenderer.sprite = Tools.AssetLoader.GetResource<Sprite>("Images/ball_00");
             Debug.LogError("BallError, sprite: " + Ball.SprRenderer.sprite);
             return false;
         }
 
-        ProductScriptableObject productScriptableObject = ObralinGame.Get.ProductAssets[ballIndex];
+        ProductScriptableObject productScriptableObject = PotionaryGame.Get.ProductAssets[ballIndex];
         if (productScriptableObject == null || productScriptableObject.spritePath == null)
         {
             return false;
@@ -402,7 +402,7 @@ public class BallLauncher
 	private void InitPoolSize()
 	{
         // Demo mode always uses a fixed pool of 10.
-        if (ObralinGame.Get.DemoMode)
+        if (PotionaryGame.Get.DemoMode)
         {
             ballPoolSize = 10;
         }

@@ -20,7 +20,7 @@ public class BallQueue
 	private Sprite ballSprite;
 
     [SerializeField]
-    private ObralinGame   gamePanel;
+    private PotionaryGame   gamePanel;
 
 
 	//sprite queue display
@@ -214,7 +214,7 @@ public class BallQueue
 		IPoolable<SpriteRenderer> pooledSpr = sprPool.GetItem(transform, pos, Vector3.one);
 		pooledSpr.Item.sprite = ballSprite;
         pooledSpr.Item.transform.localScale = queueBallScale;
-        Color tempColor = ObralinGame.GetColourForType(color);
+        Color tempColor = PotionaryGame.GetColourForType(color);
 		tempColor.a = 0.8f;
 		pooledSpr.Item.color = tempColor;
         pooledSpr.Item.enabled = true;
@@ -279,7 +279,7 @@ public class BallQueue
         List<int> ballsThisLevel = gamePanel.GetCompleteLaunchableBallList();
         if (ballsThisLevel.Count > 0)
         {
-            if (!ObralinGame.Get.DemoMode)
+            if (!PotionaryGame.Get.DemoMode)
             {
                 Helper.Shuffle(ballsThisLevel);
             }

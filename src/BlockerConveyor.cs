@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MathExtension;
 
 /// <summary>
 /// A horizontal conveyor of blockers built from two pages that scroll along X and wrap past each

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using MathExtension;
 
 /// <summary>
 /// A ring of blockers around a core, rotated about Z by the core's tween.

@@ -1,5 +1,4 @@
 using System;
-using MathExtension;
 using UnityEngine;
 
 /// <summary>

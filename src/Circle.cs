@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Vectrosity;
 using Tools;
-using Tools.Geo;
+using static Tools.Geo;
 
 /// <summary>
 /// A ring made of VectorLines. It is either one closed continuous line or one line per arc between

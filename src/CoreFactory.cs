@@ -360,8 +360,7 @@ public class CoreFactory : MonoBehaviour {
 		Helper.Shuffle<int> (colourSequence);
 
 		//Randomly set the colour of each goal in the list
-		if (commonFunnelGoals == null)
-			return;
+		List<Goal> commonFunnelGoals = CommonFunnelGoals;
 
 
 		for (int i = 0; i < commonFunnelGoals.Count; ++i)

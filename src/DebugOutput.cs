@@ -1,5 +1,4 @@
 using UnityEngine;
-using PotionaryEvents;
 /// <summary>
 /// Overlay showing the level index and game mode, or a float sent with kDebugInfo.
 /// </summary>

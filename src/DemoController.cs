@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 using System.Collections.Generic;
-using PotionaryEvents;
 
 /// <summary>
 /// Plays a scripted tutorial by running macro commands read from JSON text assets.

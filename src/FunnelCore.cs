@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 using Tools;
-using Tools.Geo;
+using static Tools.Geo;
 using Vectrosity;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Tools;
-using Tools.Geo;
+using static Tools.Geo;
 using Vectrosity;
 
 /// <summary>
@@ -320,7 +320,7 @@ public class FunnelCoreGraphics : MonoBehaviour
 			List<Tools.Geo.Edge> attachmentEdges = Core.GetAttachmentEdgePoints();
 			circle.AddCutOutInformation(attachmentEdges);
 		}
-		else if(circle.CircleType == WheelElements.kOuterCircle)
+		else if(circle.CircleType == WheelElements.kOuterRim)
 		{
 			List<Tools.Geo.Edge> attachmentEdges = Core.GetAttachmentEdgePoints();
 			circle.AddCutOutInformation(attachmentEdges);

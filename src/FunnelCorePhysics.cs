@@ -1,4 +1,3 @@
-using PotionaryEvents;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Tools.Geo;
+using static Tools.Geo;
 using Vectrosity;
 
 /// <summary>

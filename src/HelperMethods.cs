@@ -254,7 +254,7 @@ public static class HelperMethods
     /// <summary>
     /// A non-null list is returned unchanged. A capacity of zero or less uses the default capacity.
     /// </summary>
-    public static List<T> InstantiateListIfNeeded<T>(List<T> _obj, int capacity = -1)
+    public static List<T> InstantiateListIfNeeded<T>(this List<T> _obj, int capacity = -1)
     {
         if (_obj == null)
         {

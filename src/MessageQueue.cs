@@ -115,7 +115,7 @@ public class MessageQueue: MonoBehaviour
 
         MessageScriptableObject mso = MessageManager.GetBehaviour(info.BehaviourType);
 
-        textBox.Item.ApplyBehaviour(mso);
+        textBox.Item.ApplyBehaviour(mso, true);
 
         yield return null;
 
@@ -153,7 +153,7 @@ public class MessageQueue: MonoBehaviour
 
         MessageScriptableObject mso = MessageManager.GetBehaviour(info.BehaviourType);
 
-        textBox.Item.ApplyBehaviour(mso);
+        textBox.Item.ApplyBehaviour(mso, true);
 
         textBoxes.Add(textBox.Item);
 

@@ -187,7 +187,7 @@ public class ProductManager : AssetManager
 	public static ProductUnlockIconDefinition GetProductIconDef(ProductSelectionFiller.ProductUnlockCategory category)
 	{
 		ProductUnlockIconDefinition _unlockDef = null;
-		if (category != ProductSelectionFiller.ProductUnlockCategory.NONE)
+		if (category != ProductSelectionFiller.ProductUnlockCategory.kNone)
 		{
 			if (Get.productUnlockTypes != null && Get.productUnlockTypes.Count > 0 && Get.productUnlockTypes.TryGetValue(category, out _unlockDef))
 			{

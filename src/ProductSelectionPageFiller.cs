@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using Potionary.Constants;
+using Constants;
 using UnityEngine.SceneManagement;
 
 /// <summary>

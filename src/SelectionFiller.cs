@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using Potionary.Constants;
+using Constants;
 using Random = UnityEngine.Random;
 using Vectrosity;
 

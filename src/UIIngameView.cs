@@ -303,7 +303,7 @@ public class UIIngameView : MonoBehaviour, IEventListener
             ColorfillPreference preference = JsonDataBase.GetInstance().ColorfillPreference;
 
             // Jokerball
-            if (CheckTimestamp(Constants.StorageKeys.kJokerballPowerupTimestamp, Jokerball.Fill, preference.JokerballReplenishInMin))
+            if (CheckTimestamp(Constants.StorageKeys.kJokerballPowerupTimestamp, Jokerball.Fill, (float)(preference.JokerballReplenishInMin)))
             {
                 // An expired timer clears the used flag, so the power-up stays available after the
                 // screen reopens.
@@ -316,7 +316,7 @@ public class UIIngameView : MonoBehaviour, IEventListener
             }
 
             // Rollback
-            if (CheckTimestamp(Constants.StorageKeys.kRollbackPowerupTimestamp, Rollback.Fill, preference.RollbackReplenishInMin))
+            if (CheckTimestamp(Constants.StorageKeys.kRollbackPowerupTimestamp, Rollback.Fill, (float)(preference.RollbackReplenishInMin)))
             {
                 Storage.Save(Constants.StorageKeys.kRollbackPowerupUsedFlag, false);
                 SetupPowerupButtonComponents(Rollback, true);

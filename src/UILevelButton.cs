@@ -107,7 +107,7 @@ public class UILevelButton : UIButton
                 unlockRequest.Target = request;
                 // AutoProceed false asks that the level not start right after unlocking.
                 unlockRequest.AutoProceed = false;
-                Messenger.SendEvent(Events.kRequestForUnlockLevelID, new EventData(unlockRequest));
+                Messenger.SendEvent(Events.kRequestLevelUnlock, new EventData(unlockRequest));
             };
             Messenger.SendEvent(Events.kShowMessagePanel, new EventData(confirmDlg));
         }

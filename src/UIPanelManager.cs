@@ -744,7 +744,7 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 			reward.Set(productId);
 
 			UIMessagePanelView.ViewInfo vI = UIMessagePanelView.CreateNotifyMessageView(
-				LocalisedText.GetInstance()["ProductUnlocked"]
+				string.Empty, LocalisedText.GetInstance()["ProductUnlocked"]
 			);
 			vI.OkButtonAction = reward.ActivateReward;
 
@@ -920,7 +920,7 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 
 	private void OnShowProductUnlockedPanel(EventData data) {
 		UIMessagePanelView.ViewInfo vInfo = UIMessagePanelView.CreateNotifyMessageView(
-			"[Obsoleted]Product Unlocked!"
+			string.Empty, "[Obsoleted]Product Unlocked!"
 		);
 		EventData ddata = new EventData(data.GetData<int>());
 		OnShowMessagePanel(ddata);

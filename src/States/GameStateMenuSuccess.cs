@@ -180,7 +180,7 @@ namespace States
 
             owner.GetComponent<UIPanelManager> ().Loading = false;
             
-            Messenger.SendEvent(Events.kShowMessagePanel, new EventData(UIMessagePanelView.CreateNotifyMessageView (LocalisedText.GetInstance()["IAPTryPurchaseOk"])));
+            Messenger.SendEvent(Events.kShowMessagePanel, new EventData(UIMessagePanelView.CreateNotifyMessageView (string.Empty, LocalisedText.GetInstance()["IAPTryPurchaseOk"])));
             
             Storage.Save (Constants.StorageKeys.KAdsRemoved, true);
             AdvertisementWrapper.HideBannderAdvert();

@@ -1,0 +1,9 @@
+namespace Constants
+{
+	public enum LevelSaveState
+	{
+		kLocked,
+		kActive,
+		kCompleted
+	}
+}

@@ -1,0 +1,9 @@
+namespace Constants
+{
+	public enum ProductSaveState
+	{
+		kLocked,
+		kUnlocked,
+		kSelected
+	}
+}

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts with an empty scene, time at zero, no listeners and its own data folder, so
+/// PlayerPrefs (and everything the game stores through them) starts empty.
+/// </summary>
+public abstract class EngineTest : IDisposable
+{
+    readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected EngineTest()
+    {
+        Application.SetPersistentDataPath(dataPath);
+        PlayerLoop.Reset();
+        Messenger.ClearEventMessenger2();
+    }
+
+    /// <summary>What a restart does to saved data: PlayerPrefs are read again from their file.</summary>
+    protected static void Restart()
+    {
+        PlayerLoop.Reset();
+        PlayerPrefs.Reload();
+    }
+
+    public virtual void Dispose()
+    {
+        PlayerLoop.Reset();
+        if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+    }
+}
