@@ -10,6 +10,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool isAsset;
         internal bool dontDestroyOnLoad;
+        internal readonly List<Serialization.SceneRef> sceneRefs = new List<Serialization.SceneRef>();
         internal bool activeSelfValue = true;
 
         public GameObject() : this("New Game Object") { }

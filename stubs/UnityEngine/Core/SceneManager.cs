@@ -44,6 +44,7 @@ namespace UnityEngine.SceneManagement
                 PlayerLoop.Register(root);
                 built.Add(root);
             }
+            foreach (GameObject root in built) Serialization.ResolveSceneRefs(root, built);
             foreach (GameObject root in built) PlayerLoop.Activate(root);
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for Unity's serialization of scenes, prefabs and assets (Unity engine): which fields are
 // serialized, Instantiate's copy of a hierarchy, and the reading of this project's plain JSON assets.
-// Prefab: { "name", "tag", "layer", "active", "components": [ { "type", "enabled", "fields": {..} } ], "children": [..] }
+// Prefab: { "name", "tag", "layer", "active", "components": [ { "type", "enabled", "fields": {..} } ], "children": [..] };
+// a child { "prefab": "Resources/path" } is a copy of that prefab. In a scene's root prefab a field
+// { "scene": "Root/Child" } (or a list of such paths) names an object of another root of the scene.
 // Asset:  { "type", "fields": {..} }. A field value { "ref": "Child/Path" } names an object of the same
 // prefab ("" is its root); { "asset": "Resources/path" } names an asset; a UnityEvent takes
 // { "calls": [ { "target": "Child/Path", "method": "Name", "argument": .. } ] }.
@@ -120,6 +122,8 @@ namespace UnityEngine
                 if (c.destroyed) continue;
                 map[c] = go.AddComponent(c.GetType(), false);
             }
+            foreach (SceneRef r in source.sceneRefs)
+                go.sceneRefs.Add(new SceneRef { target = (Component)map[r.target], member = r.member, paths = r.paths });
             source.transform.CopyLocalTo(go.transform);
             foreach (Transform child in source.transform.children)
             {
@@ -169,6 +173,44 @@ namespace UnityEngine
             return result;
         }
 
+        // ----- References across a scene's roots: { "scene": "Root/Child" } or { "scene": [ .. ] } -----
+
+        internal class SceneRef { public Component target; public MemberInfo member; public string[] paths; }
+
+        internal static void ResolveSceneRefs(GameObject go, List<GameObject> roots)
+        {
+            foreach (SceneRef r in go.sceneRefs)
+            {
+                Type type = r.member is FieldInfo f ? f.FieldType : ((PropertyInfo)r.member).PropertyType;
+                Type element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : type;
+                var found = new List<object>();
+                foreach (string path in r.paths)
+                {
+                    string[] names = path.Split('/');
+                    GameObject root = roots.FirstOrDefault(x => x.name == names[0]);
+                    Transform t = root == null ? null : names.Length == 1 ? root.transform : root.transform.Find(string.Join("/", names.Skip(1)));
+                    if (t == null) throw new InvalidOperationException("No object at " + path + " in the scene");
+                    found.Add(element == typeof(GameObject) ? t.gameObject : (object)t.gameObject.GetComponent(element));
+                }
+                object value = found[0];
+                if (type.IsArray)
+                {
+                    Array array = Array.CreateInstance(element, found.Count);
+                    for (int i = 0; i < found.Count; i++) array.SetValue(found[i], i);
+                    value = array;
+                }
+                else if (type != element)
+                {
+                    var list = (IList)Activator.CreateInstance(type);
+                    foreach (object o in found) list.Add(o);
+                    value = list;
+                }
+                if (r.member is FieldInfo field) field.SetValue(r.target, value); else ((PropertyInfo)r.member).SetValue(r.target, value);
+            }
+            go.sceneRefs.Clear();
+            foreach (Transform child in go.transform.children) ResolveSceneRefs(child.gameObject, roots);
+        }
+
         // ----- Reading assets -----
 
         class PrefabContext
@@ -201,7 +243,19 @@ namespace UnityEngine
                 }
             if (json.TryGetProperty("children", out JsonElement children))
                 foreach (JsonElement child in children.EnumerateArray())
-                    ReadStructure(child, context).transform.SetParent(go.transform, false);
+                    (child.TryGetProperty("prefab", out JsonElement nested) ? ReadNested(child, nested.GetString())
+                        : ReadStructure(child, context)).transform.SetParent(go.transform, false);
+            return go;
+        }
+
+        // A child { "prefab": "Resources/path", "name"?, "active"? } is a copy of another prefab.
+        static GameObject ReadNested(JsonElement json, string path)
+        {
+            GameObject prefab = Resources.Load<GameObject>(path);
+            if (prefab == null) throw new InvalidOperationException("No prefab at " + path);
+            GameObject go = CloneHierarchy(prefab, null, false);
+            go.name = Str(json, "name") ?? prefab.name;
+            if (json.TryGetProperty("active", out JsonElement active)) go.activeSelfValue = active.GetBoolean();
             return go;
         }
 
@@ -224,6 +278,12 @@ namespace UnityEngine
             foreach (JsonProperty p in fields.EnumerateObject())
             {
                 MemberInfo member = FindMember(target.GetType(), p.Name);
+                if (p.Value.ValueKind == JsonValueKind.Object && p.Value.TryGetProperty("scene", out JsonElement scene) && target is Component c)
+                {
+                    c.gameObject.sceneRefs.Add(new SceneRef { target = c, member = member,
+                        paths = scene.ValueKind == JsonValueKind.Array ? scene.EnumerateArray().Select(e => e.GetString()).ToArray() : new[] { scene.GetString() } });
+                    continue;
+                }
                 if (member is FieldInfo f) f.SetValue(target, ReadValue(p.Value, f.FieldType, f.GetValue(target), context));
                 else if (member is PropertyInfo prop) prop.SetValue(target, ReadValue(p.Value, prop.PropertyType, prop.CanRead ? prop.GetValue(target) : null, context));
                 else throw new InvalidOperationException("No field " + p.Name + " on " + target.GetType().Name);
