@@ -27,13 +27,26 @@ public class Host
     public static GameObject Find(string path)
     {
         string[] names = path.Trim().Trim('/').Split('/');
-        foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject))
+        foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
         {
-            if (root.name != names[0]) continue;
-            Transform found = names.Length == 1 ? root.transform : root.transform.Find(string.Join("/", names.Skip(1)));
+            if (NameOf(root) != names[0]) continue;
+            Transform found = root;
+            foreach (string name in names.Skip(1))
+            {
+                found = found.Cast<Transform>().FirstOrDefault(child => NameOf(child) == name);
+                if (found == null) break;
+            }
             if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
         }
         return null;
+    }
+
+    /// <summary>An object's name, with "[i]" after it when earlier siblings share the name.</summary>
+    static string NameOf(Transform t)
+    {
+        if (t.parent == null) return t.gameObject.name;
+        int same = t.parent.Cast<Transform>().TakeWhile(s => s != t).Count(s => s.gameObject.name == t.gameObject.name);
+        return same == 0 ? t.gameObject.name : t.gameObject.name + "[" + same + "]";
     }
 
     static GameObject Require(string path)
@@ -95,7 +108,7 @@ public class Host
 
     public static string PathOf(Transform t)
     {
-        return t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + t.gameObject.name;
+        return t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + NameOf(t);
     }
 
     void Show()
@@ -115,6 +128,13 @@ public class Host
         if (game != null && game.Level != null)
             output.WriteLine("level " + (game.Level.Index + 1) + ": score " + game.ScoreManager.CurrentScore
                 + ", targets left " + game.RemainingTargetCount + ", balls " + game.Launcher.BallPoolSize);
+        foreach (Ball ball in UnityEngine.Object.FindObjectsOfType<Ball>())
+            output.WriteLine("ball " + PathOf(ball.transform) + ": colour " + ball.ColourType + ", " + ball.StateMachine.CurrentStateID);
+        foreach (Funnel funnel in UnityEngine.Object.FindObjectsOfType<Funnel>())
+            output.WriteLine("funnel " + PathOf(funnel.transform) + ": colour " + funnel.ColourType + ", left " + funnel.GetCurrentTargetCount()
+                + (funnel.Physics != null ? ", physics " + PathOf(funnel.Physics.transform) : ""));
+        foreach (Blocker blocker in UnityEngine.Object.FindObjectsOfType<Blocker>())
+            output.WriteLine("blocker " + PathOf(blocker.transform) + ": colour " + blocker.ColourType);
         foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
             if (!string.IsNullOrEmpty(text.text))
                 output.WriteLine("text " + PathOf(text.transform) + ": " + text.text.Replace("\n", " "));

@@ -189,7 +189,7 @@ public class Ball : MonoBehaviour
 
 		if (other.GetComponent<FunnelEntrance>() != null)
 		{
-			funnel = other.GetComponentInParent<Funnel>();
+			funnel = AttachmentOf(other) as Funnel;
 			history.IncrementEvent(Constants.BallRecordEvents.kEnteredFunnel);
 			if (funnel != null)
 			{
@@ -198,7 +198,7 @@ public class Ball : MonoBehaviour
 			return;
 		}
 
-		Blocker blocker = other.GetComponentInParent<Blocker>();
+		Blocker blocker = AttachmentOf(other) as Blocker;
 		if (blocker != null)
 		{
 			// A blocker whose walls are triggers has opened for this ball.
@@ -214,7 +214,7 @@ public class Ball : MonoBehaviour
 	{
 		if (InFlight && other.GetComponent<FunnelEntrance>() != null)
 		{
-			Funnel left = other.GetComponentInParent<Funnel>();
+			Funnel left = AttachmentOf(other) as Funnel;
 			if (left != null)
 			{
 				Messenger.SendEvent(Events.kFunnelEntranceLeft, new EventData(left.Index));
@@ -229,11 +229,12 @@ public class Ball : MonoBehaviour
 			return;
 		}
 
-		if (collision.collider.GetComponentInParent<Blocker>() != null)
+		Attachable attachment = AttachmentOf(collision.collider);
+		if (attachment is Blocker)
 		{
 			history.IncrementEvent(Constants.BallRecordEvents.kHitBlocker);
 		}
-		else if (collision.collider.GetComponentInParent<Funnel>() != null)
+		else if (attachment is Funnel)
 		{
 			history.IncrementEvent(Constants.BallRecordEvents.kHitFunnelWall);
 		}
@@ -241,6 +242,16 @@ public class Ball : MonoBehaviour
 		{
 			TestScreenCage(collision.collider);
 		}
+	}
+
+	/// <summary>
+	/// The funnel or blocker that a collider belongs to: through the pooled physics that serves
+	/// it, or as its parent.
+	/// </summary>
+	static Attachable AttachmentOf(Collider2D collider)
+	{
+		AttachmentPhysics physics = collider.GetComponentInParent<AttachmentPhysics>();
+		return physics != null ? physics.Attachment : collider.GetComponentInParent<Attachable>();
 	}
 
 	/// <summary>

@@ -13,8 +13,17 @@ public class LocaleSceneController : MonoBehaviour
         // Localised text is loaded before the Update scene is requested.
         localText.Init();
 
-        // The load is asynchronous, so the scene switch happens after Start returns.
-        SceneManager.LoadSceneAsync("Update");
+        // With a language stored the Update scene follows; the load is asynchronous, so the scene
+        // switch happens after Start returns. Otherwise the picker waits for a choice.
+        if (Storage.Exist("LanguageSelected"))
+        {
+            SceneManager.LoadSceneAsync("Update");
+        }
+        else
+        {
+            HideLoading();
+            uiLocaleView.gameObject.SetActive(true);
+        }
     }
 
     private void HideLoading()

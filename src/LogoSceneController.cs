@@ -67,7 +67,7 @@ public class LogoSceneController : MonoBehaviour
         UI.Background.color = Color.white;
         yield return new WaitForSeconds(TweenSetting.LogoTweenDelay2);
 
-        TweenVar tweenColourText = new TweenVar(0f, 1f, TweenSetting.LogoTweenDuration, EaseType.Linear);
+        TweenVar tweenColourText = new TweenVar(0f, 1f, TweenSetting.LogoTextColourTweenDuration, EaseType.Linear);
 
         dt = 0f;
         yield return new WaitForSeconds(TweenSetting.LogoTextDelay1);

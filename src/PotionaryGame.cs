@@ -367,9 +367,10 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 	public void InitLauncher()
 	{
 		launcher.gameObject.SetActive(true);
-		launcher.Init(level.BallSize, level.ExtraBallCount);
+		// The ball's sprite is chosen first: Init hands it on to every ball.
 		ProductManager.ProductPageSettings options = ProductManager.GetProductPageOptions();
 		launcher.SelectBall(options != null && options.IsSelectedProductIndexValid() ? options.selectedProductIndex : 0);
+		launcher.Init(level.BallSize, level.ExtraBallCount);
 		launcher.SetIdle(true);
 	}
 

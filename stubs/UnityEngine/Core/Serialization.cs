@@ -65,6 +65,10 @@ namespace UnityEngine
         internal static Type FindType(string name)
         {
             if (typeCache.TryGetValue(name, out Type found)) return found;
+            if (typeCache.Count == 0)
+                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                    foreach (AssemblyName reference in a.GetReferencedAssemblies())
+                        try { Assembly.Load(reference); } catch (System.IO.IOException) { }
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
                 if (a.IsDynamic) continue;

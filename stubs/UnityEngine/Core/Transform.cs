@@ -87,6 +87,12 @@ namespace UnityEngine
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (newParent == parentRef) return;
+            for (Transform t = newParent; t != null; t = t.parentRef)
+                if (t == this)
+                {
+                    Debug.LogError("Cannot make " + name + " a child of itself or of one of its children.");
+                    return;
+                }
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             bool wasActive = gameObject.activeInHierarchy;
