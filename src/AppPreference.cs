@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The app's settings asset: where contents updates are fetched from, and the link that the
-/// connectivity check asks, whose answer must have FENNENIX as its first '*'-separated part.
+/// The app's settings asset: where contents updates are fetched from, the link that the
+/// connectivity check asks, whose answer must have FENNENIX as its first '*'-separated part, and
+/// the server clock's link.
 /// </summary>
 public class AppPreference : ScriptableObject
 {
@@ -12,4 +13,6 @@ public class AppPreference : ScriptableObject
     public string ContentsServerAddress;
 
     public string CICRESLink;
+
+    public string ServerClockLink;
 }

@@ -1,11 +1,12 @@
 using UnityEngine;
+using com.fennenix.components.iap;
 
 namespace States
 {
     /// <summary>
     /// Boots the game on its first Update, once every object of the scene has started: data,
-    /// statistics, the level and product assets, the line renderer and the saved settings. Then
-    /// it reports the app loaded and goes idle.
+    /// statistics, the level and product assets, the line renderer, the game's services and the
+    /// saved settings. Then it reports the app loaded and goes idle.
     /// </summary>
     class GameStateStartup : State
     {
@@ -33,6 +34,15 @@ namespace States
             Object.FindObjectOfType<LevelManager>().Reset();
             Object.FindObjectOfType<ProductManager>().Reset();
             VectrosityRendererInstance.Init();
+
+            // The game's services: the store, the ads and the server clock.
+            UnityIAPModule.GetInstance().Init();
+            AdvertisementWrapper.Init();
+            if (!UnityIAPModule.GetInstance().HasAdvertRemoved())
+            {
+                AdvertisementWrapper.ShowBannerAdvert();
+            }
+            ServerClock.GetInstance().Init(Resources.Load<AppPreference>("AppPreference").ServerClockLink);
 
             if (Storage.Exist(Constants.StorageKeys.kPrimaryGameSettings))
             {
