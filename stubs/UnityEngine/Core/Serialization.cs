@@ -228,7 +228,36 @@ namespace UnityEngine
             var context = new PrefabContext();
             context.root = ReadStructure(json, context);
             foreach (var pair in context.pending) ReadFields(pair.Key, pair.Value, context);
+            foreach (Component c in context.root.GetComponentsInChildren<Component>(true)) FillDefaults(c, 0);
             return context.root;
+        }
+
+        // As Unity's deserializer does, a serialized field that the data leaves out is not null: a
+        // string is empty, an array or list is empty, a serializable class is a new instance.
+        static void FillDefaults(object target, int depth)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                if (IsStandIn(f.DeclaringType)) continue;
+                Type t = f.FieldType;
+                object value = f.GetValue(target);
+                if (value == null)
+                {
+                    if (t == typeof(string)) value = "";
+                    else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                    else if (typeof(IList).IsAssignableFrom(t)) value = Activator.CreateInstance(t);
+                    else if (t.IsClass && !t.IsAbstract && t != typeof(object) && !typeof(Object).IsAssignableFrom(t)) value = NewInstance(t);
+                    else continue;
+                    f.SetValue(target, value);
+                }
+                if (value is IList list)
+                {
+                    foreach (object item in list)
+                        if (item != null && !(item is Object) && !(item is string) && !item.GetType().IsValueType) FillDefaults(item, depth + 1);
+                }
+                else if (!t.IsValueType && !(value is string) && !(value is Object)) FillDefaults(value, depth + 1);
+            }
         }
 
         static GameObject ReadStructure(JsonElement json, PrefabContext context)
@@ -269,6 +298,7 @@ namespace UnityEngine
             var asset = (ScriptableObject)NewInstance(type);
             asset.name = name;
             if (json.TryGetProperty("fields", out JsonElement fields)) ReadFields(asset, fields, null);
+            FillDefaults(asset, 0);
             return asset;
         }
 
