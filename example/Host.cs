@@ -75,7 +75,7 @@ public class Host
                 PlayerLoop.RunFrame();
                 break;
             case "wait":
-                PlayerLoop.RunSeconds(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
+                Wait(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
                 break;
             case "contact":
                 Contact(argument);
@@ -91,6 +91,20 @@ public class Host
                 break;
         }
         return true;
+    }
+
+    /// <summary>
+    /// Lets game time pass frame by frame; the requests that a frame started to the servers are
+    /// answered before the next one (bounded), so a reply never waits on how fast frames run.
+    /// </summary>
+    public static void Wait(float seconds)
+    {
+        float end = Time.time + seconds;
+        while (Time.time < end - 1e-5f)
+        {
+            PlayerLoop.RunFrame();
+            WWW.WaitForPending(5000);
+        }
     }
 
     static void Contact(string argument)
@@ -113,6 +127,7 @@ public class Host
 
     void Show()
     {
+        output.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.CurrentScene);
         foreach (States.StateMachine machine in UnityEngine.Object.FindObjectsOfType<States.StateMachine>())
             if (machine.GetComponent<Ball>() == null)
                 output.WriteLine("state " + machine.gameObject.name + ": " + machine.CurrentStateID);

@@ -1,0 +1,175 @@
+using System;
+using System.IO;
+using GameServerStandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// From the logo to Main as a new user would meet it: the logo, the language picker, the contents
+/// update from the server stand-in on the example's contents folder (one more level than the game
+/// ships), the start from the cache without a server, the binary update prompt and the server clock.
+/// </summary>
+public class BootTests : SceneTest
+{
+    static readonly string Contents = Path.Combine(AppContext.BaseDirectory, "contents");
+    readonly string folder = Path.Combine(Path.GetTempPath(), "boot-contents-" + Guid.NewGuid().ToString("N"));
+    ContentsServer server;
+
+    public BootTests()
+    {
+        ClearBundles();
+    }
+
+    public override void Dispose()
+    {
+        if (server != null) server.Stop();
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        ClearBundles();
+        base.Dispose();
+    }
+
+    /// <summary>What a restart clears: the bundle objects the Update scene handed to Main.</summary>
+    static void ClearBundles()
+    {
+        ObjectHolder holder = ObjectHolder.GetInstance();
+        holder.LevelAssetBundleObjects = holder.PrizeCollectionAssetBundleObjects = holder.JsonDataAssetBundleObjects = null;
+    }
+
+    void StartServer(string contents)
+    {
+        int port = new Uri(Resources.Load<AppPreference>("AppPreference").ContentsServerAddress).Port;
+        server = new ContentsServer(contents, port);
+        server.Start();
+    }
+
+    /// <summary>Frames (the servers answering between them, as Host.Wait does) until the scene is up.</summary>
+    static bool Reach(string scene, float seconds)
+    {
+        float end = Time.time + seconds;
+        while (SceneManager.CurrentScene != scene && Time.time < end) Host.Wait(PlayerLoop.FrameStep);
+        return SceneManager.CurrentScene == scene;
+    }
+
+    static void BootToMain()
+    {
+        Storage.Save("LanguageSelected", true);
+        SceneManager.Build(SceneTable.LogoScene);
+        Assert.True(Reach(SceneTable.MainScene, 10f));
+        Host.Wait(1f);
+        NoExceptions();
+    }
+
+    static int LevelButtons()
+    {
+        return Host.Find("UI/Level Menu/Levels").transform.childCount;
+    }
+
+    [Fact]
+    public void TheLogoPlaysAndHandsOnToLocale()
+    {
+        SceneManager.Build(SceneTable.LogoScene);
+        Wait(3f);
+
+        Assert.True(Find<AudioSource>("Logo").isPlaying);
+        Assert.Equal(150f, Find<Image>("Logo/Logo").transform.localPosition.y);
+        Assert.Equal(Color.white, Find<Image>("Logo/Logo Text").color);
+        Assert.True(Reach("Locale", 1f));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void WithNoLanguageStoredThePickerWaitsAndSavesTheChoice()
+    {
+        SceneManager.Build(SceneTable.LogoScene);
+        Assert.True(Reach("Locale", 5f));
+        Wait(2f);
+        Assert.Null(Host.Find("Locale/Loading"));
+
+        Do("tap Locale/Locale View/Languages/English");
+        Assert.True(Find<Image>("Locale/Locale View/Languages/English/Selected").enabled);
+        Assert.False(Find<Image>("Locale/Locale View/Languages/Korean/Selected").enabled);
+        Assert.Equal("Language", Find<Text>("Locale/Locale View/Title").text);
+        Do("tap Locale/Locale View/OK");
+
+        Assert.True(Storage.Exist("LanguageSelected"));
+        Assert.Equal(SystemLanguage.English, LocalisedText.GetInstance().SelectedLanguage);
+        Assert.Equal("Update", SceneManager.CurrentScene);
+    }
+
+    [Fact]
+    public void WithALanguageStoredItGoesOnToUpdate()
+    {
+        Storage.Save("LanguageSelected", true);
+        SceneManager.Build(SceneTable.LogoScene);
+
+        Assert.True(Reach("Update", 5f));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void OnlineTheNewLevelIsDownloadedCachedAndListed()
+    {
+        StartServer(Contents);
+        BootToMain();
+
+        var cache = (AssetBundleCacheInfo)Storage.Load("CACHE.Levels");
+        Assert.Equal(1, cache.Version);
+        Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Cache"), "1.bundle", SearchOption.AllDirectories));
+        Assert.Equal("1", ((ContentsUpdator.UpdateInfo)Storage.Load("CACHE.UPDATEINFO.Contents")).ContentsVersion);
+        Do("tap UI/Main Menu/Buttons/Play", "wait 1");
+        Assert.Equal(4, LevelButtons());
+    }
+
+    [Fact]
+    public void OfflineTheCachedBundlesAreLoaded()
+    {
+        StartServer(Contents);
+        BootToMain();
+        server.Stop();
+        Restart();
+        ClearBundles();
+
+        BootToMain();
+        Do("tap UI/Main Menu/Buttons/Play", "wait 1");
+
+        Assert.Equal(4, LevelButtons());
+    }
+
+    [Fact]
+    public void AnUpdateForANewerBinaryPromptsAndSkipGoesToMain()
+    {
+        Directory.CreateDirectory(Path.Combine(folder, "Android"));
+        File.WriteAllText(Path.Combine(folder, "Android", "Contents.txt"),
+            File.ReadAllText(Path.Combine(Contents, "Android", "Contents.txt")).Replace("\"1.0.0\"", "\"1.1.0\""));
+        StartServer(folder);
+        Storage.Save("LanguageSelected", true);
+        SceneManager.Build(SceneTable.LogoScene);
+        Assert.True(Reach("Update", 5f));
+        Host.Wait(2f);
+
+        Assert.Equal("A new version is available on PlayStore. Please update the game.", Find<Text>("Update/Label").text);
+        Do("tap Update/Buttons/Skip", "wait 0.1");
+        Assert.Equal(SceneTable.MainScene, SceneManager.CurrentScene);
+    }
+
+    [Fact]
+    public void TheServerClockSyncsAndPowerupStampsUseItsTime()
+    {
+        StartServer(Contents);
+        DateTime serverTime = new DateTime(2030, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+        server.ClockTime = serverTime;
+        BootToMain();
+
+        ServerClock clock = ServerClock.GetInstance();
+        Assert.True(clock.IsSynced);
+        Assert.InRange((clock.Now.ToUniversalTime() - serverTime).TotalSeconds, 0, 3);
+        Do("tap UI/Main Menu/Buttons/Play", "tap UI/Level Menu/Levels/Button Root i0 level 0/Level Button Active(Clone) 0 level 0",
+            "wait 3", "tap UI/In Game Menu/Jokerball", "tap UI/In Game Menu/Launch", "wait 0.5");
+
+        DateTime expiry = SecureTimestamp.GetExpiredAt((ulong)Storage.Load(Constants.StorageKeys.kJokerballPowerupTimestamp));
+        DateTime created = expiry.AddMinutes(-JsonDataBase.GetInstance().ColorfillPreference.JokerballReplenishInMin);
+        Assert.InRange((created.ToUniversalTime() - serverTime).TotalSeconds, 0, 8);
+    }
+}
