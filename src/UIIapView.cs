@@ -38,7 +38,7 @@ public class UIIapView : MonoBehaviour {
     }
 
     private void SetInfo(ProductInfo info, GameObject target) {
-        var texts = target.GetComponentsInChildren<Text>();
+        var texts = target.GetComponentsInChildren<Text>(true);
         Array.ForEach(texts, elem => {
             if (elem.gameObject.name == "DisplayPrice") {
                 elem.text = info.DisplayPrice;
