@@ -38,6 +38,16 @@ public class GameSettings {
 		return settings;
 	}
 
+	/// <summary>
+	/// Turns the game's audio on or off: the controllers of the sound-effect player follow SFX,
+	/// any other AudioController (the music) follows BGM.
+	/// </summary>
+	public void ApplyAudio(){
+		foreach (AudioController controller in UnityEngine.Object.FindObjectsOfType<AudioController>()) {
+			controller.IsOn = controller.GetComponentInParent<AudioPlayer>() != null ? SFX : BGM;
+		}
+	}
+
 	public static void Save(GameSettings target){
 		Storage.Save (Constants.StorageKeys.kPrimaryGameSettings, target);
 	}

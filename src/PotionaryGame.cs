@@ -16,6 +16,12 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 	/// </summary>
 	public const int kJokerColourType = -3;
 
+	/// <summary>
+	/// The levels that GamePlaySegmentAnalytics reports together; the star bands it sends (up to
+	/// 10, above 10, above 20) fit ten levels of three stars.
+	/// </summary>
+	const int kLevelsPerAnalyticsSegment = 10;
+
 	private static PotionaryGame instance;
 
 	[SerializeField]
@@ -53,7 +59,7 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 	static readonly Events[] myEvents = {
 		Events.kGameStart, Events.kLevelNext, Events.kGameRetry, Events.kFailedAndRetry, Events.kGameCancel,
 		Events.kGamePause, Events.kGameResume, Events.kAboutToLaunch, Events.kPowerUpTryApply,
-		Events.kLevelUnlockTryApply, Events.kBallTypeSelect
+		Events.kLevelUnlockTryApply, Events.kProductUnlockTryApply, Events.kBallTypeSelect
 	};
 
 	#region Statics
@@ -284,6 +290,10 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 	{
 		saveScheduled = false;
 		LevelManager.LevelSaveData saved = LevelManager.LoadLevelSave(levelID);
+		if (!saved.Completed)
+		{
+			AnalyticsWrapper.LevelStatusCompletedAnalytics(levelID);
+		}
 		int bestScore = Mathf.Max(saved.Score, ScoreManager.CurrentBestScore);
 		int bestStars = Mathf.Max(saved.Stars, ScoreManager.CurrentLevelStarCount);
 		saved.SetData(levelID.levelIndex, levelID.gameMode, true, true, bestScore, bestStars, saved.Skipped);
@@ -298,6 +308,28 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 			afterSave();
 			afterSave = null;
 		}
+		SendGamePlayAnalytics();
+	}
+
+	/// <summary>
+	/// After each win and what it unlocked, where the player stands; and once the last level of a
+	/// block of ten challenge levels is won, the stars and valid retries of that block.
+	/// </summary>
+	void SendGamePlayAnalytics()
+	{
+		AnalyticsWrapper.GamePlayAnalytics(GetLatestLevelUnlockIndex(), LevelManager.GetCompletedLevelCount(), ProductManager.GetUnlockedProductCount(ProductAssets));
+		if (levelID.gameMode != "Challenge" || (levelID.levelIndex + 1) % kLevelsPerAnalyticsSegment != 0)
+		{
+			return;
+		}
+		GamePlayStatistics.Data stats = GamePlayStatistics.GetInstance().ChallengeModeLifetime;
+		int first = levelID.levelIndex + 1 - kLevelsPerAnalyticsSegment, stars = 0, retries = 0;
+		for (int i = first; i <= levelID.levelIndex; i++)
+		{
+			stars += stats.LevelResult[i];
+			retries += Mathf.Max(0, stats.LevelValidRetryCount[i]);
+		}
+		AnalyticsWrapper.GamePlaySegmentAnalytics(string.Format("Levels{0}To{1}", first + 1, levelID.levelIndex + 1), stars, retries);
 	}
 
 	static void UnlockLevel(LevelID toUnlock)
@@ -312,6 +344,17 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 			save.SetData(toUnlock.levelIndex, toUnlock.gameMode, save.Completed, true, save.Score, save.Stars, save.Skipped);
 			LevelManager.SaveLevel(save);
 		}
+	}
+
+	/// <summary>
+	/// A ball unlocked by stars, the prize wheel or its conditions is saved as owned and selected.
+	/// </summary>
+	static void UnlockProduct(int productIndex)
+	{
+		ProductManager.ProductSaveData save = ProductManager.LoadProductSave(productIndex);
+		save.SetData(productIndex, true);
+		ProductManager.SaveProduct(save);
+		Messenger.SendEvent(Events.kBallTypeSelect, new EventData(productIndex));
 	}
 
 	/// <summary>
@@ -486,7 +529,11 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 			case Events.kLevelUnlockTryApply:
 				UnlockLevel(data.GetData<LevelID>());
 				break;
+			case Events.kProductUnlockTryApply:
+				UnlockProduct(data.GetData<int>());
+				break;
 			case Events.kBallTypeSelect:
+				productManager.SelectProduct(data.GetData<int>());
 				launcher.SelectBall(data.GetData<int>());
 				break;
 		}

@@ -656,7 +656,7 @@ public class ProductManager : AssetManager
 			// Update if the product is selected in our PageSettings.
 			// This is typically done when resetting product unlocks as we need to make
 			// sure an unlocked product is selected at all times.
-			if (_ppSettings.selectedProductIndex == i && _saveState != Constants.ProductSaveState.kLocked)
+			if (_ppSettings.selectedProductIndex == i && _saveState == Constants.ProductSaveState.kLocked)
 			{
 				_ppSettings.selectedProductIndex = 0;
 			}

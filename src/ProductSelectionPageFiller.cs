@@ -461,7 +461,7 @@ public class ProductSelectionFiller : SelectionFiller
     private void SetButtonAsStarCostButton(ref UIProductButton prodButton)
     {
         // The star is drawn dimmed, at lockedCurrencyIconAlpha, while the player has fewer stars
-        // than the cost.
+        // than the cost or already owns the ball.
         if (PotionaryGame.Get.ScoreManager.PurchaseManager.StarCount < prodButton.MyAsset.starCost 
             || IsProductButtonUnlocked(prodButton))
         {
@@ -539,7 +539,7 @@ public class ProductSelectionFiller : SelectionFiller
     {
         if (productButton != null)
         {
-            return productButton.ButtonType == ProductSaveState.kUnlocked.ToInt() && productButton.ButtonType == ProductSaveState.kSelected.ToInt();
+            return productButton.ButtonType == ProductSaveState.kUnlocked.ToInt() || productButton.ButtonType == ProductSaveState.kSelected.ToInt();
         }
         return false;
     }

@@ -571,6 +571,8 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 			// the confirmation message appears.
 			RequestForUnlockLevelID requestData = edata.GetData<RequestForUnlockLevelID>();
 			LevelID target = requestData.Target;
+			// The level before the one unlocked is passed over without being completed.
+			AnalyticsWrapper.LevelStatusSkippedAnalytics(new LevelID(target.levelIndex - 1, target.gameMode));
 			bool autoProceedToUnlockedLevel = requestData.AutoProceed;
 			LevelUnlockReward lReward = new LevelUnlockReward();
 			lReward.Set(target);

@@ -31,7 +31,7 @@ public class UIPowerupsView : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-        AndroidBackButton.BackButtonAction = (obj) => { Messenger.SendEvent(Events.kMenuCancel, null); };
+        AndroidBackButton.BackButtonAction = (obj) => { Messenger.SendEvent(Events.kMenuCancelReturn, null); };
     }
 
     void OnEnable()

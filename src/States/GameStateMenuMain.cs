@@ -42,6 +42,8 @@ namespace States
             // The shop button is highlighted only when the newly unlocked product list exists and
             // is not empty.
             panelManager.UpdateShopButton((ProductManager.newlyUnlockedProducts != null && ProductManager.newlyUnlockedProducts.Count > 0));
+            // The servers' announcements not shown yet follow one another over the main menu.
+            AnnouncementModule.GetInstance().ShowNextAnnouncement();
         }
 
         public override void Update()

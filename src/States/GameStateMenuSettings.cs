@@ -55,6 +55,7 @@ namespace States
             view.RefreshUI();
 
             GameSettings settings = GameSettings.Load();
+            settings.ApplyAudio();
         }
     }
 }

@@ -16,7 +16,8 @@ namespace States
         {
             base.Enter ();
             
-            PotionaryGame.Get.ScheduleSave (null);
+            // Once the result is saved, balls whose conditions are now met unlock and flash as new.
+            PotionaryGame.Get.ScheduleSave (() => ProductManager.UpdateProductProgress (PotionaryGame.Get.ProductAssets));
             // Decide the interstitial first: its result picks which prompt may follow, so one
             // entry never shows both an advert and the rate-us or bonus-star prompt.
             bool interstitialAdvertShown = ShowInterstitialAdvert();

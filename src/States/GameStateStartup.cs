@@ -48,6 +48,16 @@ namespace States
             {
                 float[] colour = GameSettings.Load().ThemeColours;
                 Camera.main.backgroundColor = new Color(colour[0], colour[1], colour[2], colour[3]);
+                GameSettings.Load().ApplyAudio();
+            }
+
+            // An error that sent the game back here is reported once.
+            if (holder.LastExceptionObject != null)
+            {
+                UIErrorReportView report = Object.FindObjectOfType<UIErrorReportView>();
+                report.Target = holder.LastExceptionObject;
+                report.Show();
+                holder.LastExceptionObject = null;
             }
 
             Messenger.SendEvent(Events.kAppLoaded);
