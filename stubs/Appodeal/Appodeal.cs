@@ -1,7 +1,6 @@
 // Stand-in for the Appodeal Unity plugin (AppodealAds.Unity.Api and .Common): ad types load a frame after initialize and
 // stay ready; a frame or more after show, the ad's listener hears it closed, watched to the end. Nothing is shown.
 using System;
-using System.Collections;
 using AppodealAds.Unity.Common;
 using UnityEngine;
 
@@ -32,7 +31,7 @@ namespace AppodealAds.Unity.Api
         public static void initialize(string appKey, int adTypes)
         {
             Debug.Log("Appodeal (stand-in): initialize " + appKey);
-            Later(() => loaded |= adTypes);
+            LaterFrame.Run(() => loaded |= adTypes);
         }
 
         public static void setRewardedVideoCallbacks(IRewardedVideoAdListener listener) { rewardedListener = listener; }
@@ -45,33 +44,12 @@ namespace AppodealAds.Unity.Api
         {
             if (!isLoaded(adTypes)) return false;
             Debug.Log("Appodeal (stand-in): show " + adTypes);
-            Later(() =>
+            LaterFrame.Run(() =>
             {
                 if ((adTypes & REWARDED_VIDEO) != 0 && rewardedListener != null) rewardedListener.onRewardedVideoClosed(true);
                 if ((adTypes & SKIPPABLE_VIDEO) != 0 && skippableListener != null) skippableListener.onSkippableVideoClosed(true);
             });
             return true;
-        }
-
-        class Host : MonoBehaviour { }
-
-        static Host host;
-
-        static void Later(Action answer)
-        {
-            if (host == null)
-            {
-                var go = new GameObject("Appodeal (stand-in)");
-                UnityEngine.Object.DontDestroyOnLoad(go);
-                host = go.AddComponent<Host>();
-            }
-            host.StartCoroutine(Answer(answer));
-        }
-
-        static IEnumerator Answer(Action answer)
-        {
-            yield return null;
-            answer();
         }
     }
 }

@@ -92,8 +92,6 @@ namespace SimpleJSON
         // A missing entry reads as an empty array or object, as SimpleJSON's lazy nodes do.
         public JSONArray AsArray { get { return tag == JSONNodeType.None ? new JSONArray() : this as JSONArray; } }
 
-        public JSONObject AsObject { get { return tag == JSONNodeType.None ? new JSONObject() : this as JSONObject; } }
-
         public double AsDouble
         {
             get
@@ -102,10 +100,6 @@ namespace SimpleJSON
                 return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : 0.0;
             }
         }
-
-        public float AsFloat { get { return (float)AsDouble; } }
-
-        public int AsInt { get { return (int)AsDouble; } }
 
         public bool AsBool
         {

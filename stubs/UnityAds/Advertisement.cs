@@ -1,7 +1,6 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements): initialises a frame later, then reports every placement ready and,
 // a frame or more after Show, reports the ad watched to the end. Nothing is shown.
 using System;
-using System.Collections;
 
 namespace UnityEngine.Advertisements
 {
@@ -19,7 +18,7 @@ namespace UnityEngine.Advertisements
         public static void Initialize(string gameId, bool testMode)
         {
             Debug.Log("Advertisement (stand-in): initialize " + gameId);
-            Later(() => isInitialized = true);
+            LaterFrame.Run(() => isInitialized = true);
         }
 
         public static bool IsReady(string placementId) { return isInitialized; }
@@ -28,28 +27,7 @@ namespace UnityEngine.Advertisements
         {
             Debug.Log("Advertisement (stand-in): show " + placementId);
             ShowResult result = IsReady(placementId) ? ShowResult.Finished : ShowResult.Failed;
-            Later(() => { if (showOptions != null && showOptions.resultCallback != null) showOptions.resultCallback(result); });
-        }
-
-        class Host : MonoBehaviour { }
-
-        static Host host;
-
-        static void Later(Action answer)
-        {
-            if (host == null)
-            {
-                var go = new GameObject("UnityAds (stand-in)");
-                Object.DontDestroyOnLoad(go);
-                host = go.AddComponent<Host>();
-            }
-            host.StartCoroutine(Answer(answer));
-        }
-
-        static IEnumerator Answer(Action answer)
-        {
-            yield return null;
-            answer();
+            LaterFrame.Run(() => { if (showOptions != null && showOptions.resultCallback != null) showOptions.resultCallback(result); });
         }
     }
 }

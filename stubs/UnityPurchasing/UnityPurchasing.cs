@@ -97,7 +97,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var controller = new StandInStore.Controller(listener, builder.products);
-            StandInStore.Later(() =>
+            LaterFrame.Run(() =>
             {
                 if (controller.products.list.Count == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
                 else listener.OnInitialized(controller);
@@ -139,7 +139,7 @@ namespace UnityEngine.Purchasing
                 Product product = products.WithID(productId);
                 bool paid = answerPaid;
                 Debug.Log("UnityPurchasing (stand-in): purchase of " + productId + " answered " + (product != null && paid ? "paid" : "not paid"));
-                Later(() =>
+                LaterFrame.Run(() =>
                 {
                     if (product == null) listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
                     else if (!paid) listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
@@ -150,28 +150,6 @@ namespace UnityEngine.Purchasing
                     }
                 });
             }
-        }
-
-        class Host : MonoBehaviour { }
-
-        static Host host;
-
-        // Runs the answer on a later frame through the player loop, never inside the caller's call.
-        internal static void Later(Action answer)
-        {
-            if (host == null)
-            {
-                var go = new GameObject("UnityPurchasing (stand-in)");
-                Object.DontDestroyOnLoad(go);
-                host = go.AddComponent<Host>();
-            }
-            host.StartCoroutine(Answer(answer));
-        }
-
-        static IEnumerator Answer(Action answer)
-        {
-            yield return null;
-            answer();
         }
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder { get; set; }
-        public Camera worldCamera { get; set; }
     }
 
     public class CanvasGroup : Behaviour

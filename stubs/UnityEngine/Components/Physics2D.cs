@@ -23,7 +23,6 @@ namespace UnityEngine
 
     public class Rigidbody2D : Component
     {
-        bool sleeping;
 
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
@@ -58,18 +57,7 @@ namespace UnityEngine
 
         public void MoveRotation(float angle) { rotation = angle; }
 
-        // The change of velocity that the force gives this body: an impulse at once, a force over one fixed step.
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
-        {
-            float scale = (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime) / mass;
-            velocity = new Vector2(velocity.x + force.x * scale, velocity.y + force.y * scale);
-            sleeping = false;
-        }
-
-        public void Sleep() { sleeping = true; }
-        public void WakeUp() { sleeping = false; }
-        public bool IsSleeping() { return sleeping; }
-        public bool IsAwake() { return !sleeping; }
+        public void Sleep() { }
     }
 
     public abstract class Collider2D : Behaviour
@@ -101,12 +89,6 @@ namespace UnityEngine
                 }
                 return new Bounds((lo + hi) * 0.5f, hi - lo);
             }
-        }
-
-        public bool OverlapPoint(Vector2 point)
-        {
-            Vector3 p = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
-            return LocalContains(new Vector2(p.x, p.y));
         }
 
         internal static void PointsBox(Vector2[] points, Vector2 offset, out Vector2 min, out Vector2 max)
@@ -186,14 +168,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2[] GetPath(int index) { return paths[index]; }
-
-        public void SetPath(int index, Vector2[] points)
-        {
-            if (index >= paths.Count) pathCount = index + 1;
-            paths[index] = points;
-        }
-
         internal override void LocalBox(out Vector2 min, out Vector2 max)
         {
             var all = new List<Vector2>();
@@ -218,15 +192,12 @@ namespace UnityEngine
 
     public class Joint2D : Behaviour
     {
-        public Rigidbody2D connectedBody { get; set; }
-        public bool enableCollision { get; set; }
         public Rigidbody2D attachedRigidbody { get { return GetComponent<Rigidbody2D>(); } }
     }
 
     public class AnchoredJoint2D : Joint2D
     {
         public Vector2 anchor { get; set; }
-        public Vector2 connectedAnchor { get; set; }
         public bool autoConfigureConnectedAnchor { get; set; } = true;
     }
 
@@ -242,7 +213,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-        public Rigidbody2D otherRigidbody { get { return otherCollider != null ? otherCollider.attachedRigidbody : null; } }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
         public Vector2 relativeVelocity { get; internal set; }

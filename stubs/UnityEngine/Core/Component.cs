@@ -89,6 +89,5 @@ namespace UnityEngine
         public bool IsInvoking() { return PlayerLoop.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -29,8 +29,6 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by the game's messages, coroutines and invokes (Unity logs and goes on).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
-        public static void RunFrames(int count) { for (int i = 0; i < count; i++) RunFrame(); }
-
         public static void RunSeconds(float seconds)
         {
             float end = Time.time + seconds;

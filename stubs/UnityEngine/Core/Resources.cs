@@ -16,9 +16,6 @@ namespace UnityEngine
         static Dictionary<string, List<string>> index;
         static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        /// <summary>The folder that Resources reads (host hook).</summary>
-        public static string RootPath { get { return root; } set { root = value; index = null; cache.Clear(); } }
-
         internal static void ClearCache() { cache.Clear(); }
 
         static Dictionary<string, List<string>> Index()
@@ -58,8 +55,6 @@ namespace UnityEngine
                 .OrderBy(e => e.Key, StringComparer.Ordinal)
                 .SelectMany(e => e.Value).Select(file => LoadFile(file, typeof(T))).OfType<T>().ToArray();
         }
-
-        public static void UnloadUnusedAssets() { }
 
         static Object LoadFile(string file, Type type)
         {

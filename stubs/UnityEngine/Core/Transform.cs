@@ -34,7 +34,6 @@ namespace UnityEngine
         public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; hasChanged = true; } }
         public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; hasChanged = true; } }
 
-        public Vector3 localEulerAngles { get { return localRotationValue.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 position
@@ -74,7 +73,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
@@ -112,8 +110,6 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
 
-        public Transform GetChild(int index) { return children[index]; }
-
         public Transform Find(string n)
         {
             Transform current = this;
@@ -128,14 +124,6 @@ namespace UnityEngine
             return current;
         }
 
-        public Transform FindChild(string n) { return Find(n); }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentRef) if (t == p) return true;
-            return false;
-        }
-
         public int GetSiblingIndex() { return parentRef == null ? 0 : parentRef.children.IndexOf(this); }
 
         public void SetSiblingIndex(int index)
@@ -145,13 +133,7 @@ namespace UnityEngine
             parentRef.children.Insert(Mathf.Clamp(index, 0, parentRef.children.Count), this);
         }
 
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToArray()) child.SetParent(null, true);
-        }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 

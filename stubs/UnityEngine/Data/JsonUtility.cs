@@ -48,14 +48,6 @@ namespace UnityEngine
             }
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException("objectToOverwrite");
-            if (string.IsNullOrWhiteSpace(json)) return;
-            using (JsonDocument doc = Parse(json))
-                Populate(objectToOverwrite, doc.RootElement, 0);
-        }
-
         static JsonDocument Parse(string json)
         {
             JsonDocument doc;

@@ -75,6 +75,5 @@ namespace UnityEngine
 
         public static void DeleteKey(string key) { Remove(key); Save(); }
 
-        public static void DeleteAll() { store = new Store(); Save(); }
     }
 }

@@ -33,8 +33,6 @@ namespace UnityEngine.Events
             Persistent.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
 
-        public int GetPersistentEventCount() { return Persistent.Count; }
-
         // Only the listeners added from code; persistent calls stay, as in Unity.
         public void RemoveAllListeners() { Runtime.Clear(); }
 

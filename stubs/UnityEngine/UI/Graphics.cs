@@ -14,7 +14,6 @@ namespace UnityEngine.UI
 
         [SerializeField] protected Material m_Material;
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         // Without a material of its own a graphic uses the shared default UI material.
@@ -28,7 +27,6 @@ namespace UnityEngine.UI
             }
             set { m_Material = value; }
         }
-        public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 
         public CanvasRenderer canvasRenderer
@@ -40,8 +38,6 @@ namespace UnityEngine.UI
             }
         }
 
-        // Nothing is drawn, so there is nothing to rebuild.
-        public virtual void SetAllDirty() { }
         public virtual void SetVerticesDirty() { }
 
         // Fades the renderer's alpha (not the colour), here at once.

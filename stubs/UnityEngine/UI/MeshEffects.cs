@@ -28,18 +28,11 @@ namespace UnityEngine.UI
         readonly List<UIVertex> vertices = new List<UIVertex>();
         readonly List<int> indices = new List<int>();
 
-        public int currentVertCount { get { return vertices.Count; } }
-        public int currentIndexCount { get { return indices.Count; } }
-
         public void Clear()
         {
             vertices.Clear();
             indices.Clear();
         }
-
-        public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = vertices[i]; }
-
-        public void SetUIVertex(UIVertex vertex, int i) { vertices[i] = vertex; }
 
         public void AddVert(UIVertex v) { vertices.Add(v); }
 
