@@ -57,7 +57,6 @@ namespace UnityEngine
 
         public void MoveRotation(float angle) { rotation = angle; }
 
-        public void Sleep() { }
     }
 
     public abstract class Collider2D : Behaviour
