@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,9 @@ public abstract class EngineTest : IDisposable
         Application.SetPersistentDataPath(dataPath);
         PlayerLoop.Reset();
         Messenger.ClearEventMessenger2();
+        // A new run of the app has shown no advert yet; the wrapper keeps that in statics.
+        typeof(AdvertisementWrapper).GetField("lastRewardVideoPlayedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.MinValue);
+        typeof(AdvertisementWrapper).GetProperty("InterstitialCount").SetValue(null, 0);
     }
 
     /// <summary>What a restart does to saved data: PlayerPrefs are read again from their file.</summary>

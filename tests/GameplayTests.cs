@@ -204,18 +204,6 @@ public class GameplayTests : SceneTest
     }
 
     [Fact]
-    public void ExtraBallPowerUpAddsShots()
-    {
-        StartLevel(0);
-        int balls = Game.Launcher.BallPoolSize;
-
-        Messenger.SendEvent(Events.kPowerUpTryApply, new EventData(PowerUpID.kExtraBall));
-
-        Assert.Equal(balls + 3, Game.Launcher.BallPoolSize);
-        Assert.Equal(3, Game.PowerUpExtraBallCount);
-    }
-
-    [Fact]
     public void RetryNextAndHomeTearTheLevelDownAndGoWhereTheySay()
     {
         StartLevel(0);

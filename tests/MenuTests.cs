@@ -23,9 +23,6 @@ public class MenuTests : SceneTest
     public MenuTests()
     {
         Application.logMessageReceived += Record;
-        // A new run has played no reward video yet (the wrapper keeps the last one's time in a static).
-        typeof(AdvertisementWrapper).GetField("lastRewardVideoPlayedTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-            .SetValue(null, DateTime.MinValue);
     }
 
     public override void Dispose()

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using GameServerStandIn;
 using States;
 using UnityEngine;
@@ -49,19 +47,7 @@ public class StoreTests : SceneTest
     {
         StandInStore.ResetForTests();
         if (server != null) server.Stop();
-        AfterTheLastVideo();
         base.Dispose();
-    }
-
-    /// <summary>
-    /// The reward videos refuse a request made within two seconds of real time (DateTime.Now) of
-    /// the last one, whichever test made it: this waits the rest of that out.
-    /// </summary>
-    static void AfterTheLastVideo()
-    {
-        var last = (DateTime)typeof(AdvertisementWrapper).GetField("lastRewardVideoPlayedTime", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        TimeSpan left = last.AddSeconds(2.1) - DateTime.Now;
-        if (left > TimeSpan.Zero) Thread.Sleep(left);
     }
 
     /// <summary>A (re)start online: the servers answer the Update scene's check, then Main starts and syncs its clock.</summary>
@@ -204,7 +190,6 @@ public class StoreTests : SceneTest
     public void InterstitialsCountDownTheFirstIsTheHouseAdAndTheOfferFollowsTheSecond()
     {
         // A fresh start of the app: its count of interstitials starts at zero.
-        typeof(AdvertisementWrapper).GetProperty("InterstitialCount").SetValue(null, 0);
         AdvertisementWrapper.OptOutPromotingRemoveAds = false;
         Load("Main", 2f);
         Play(0);
@@ -230,7 +215,6 @@ public class StoreTests : SceneTest
     [Fact]
     public void TheExtraBallRunsItsAdThenAddsBalls()
     {
-        AfterTheLastVideo();
         Load("Main", 2f);
         Play(0);
         while (!Game.Launcher.IsPoolEmpty) Shoot(false);
@@ -246,7 +230,6 @@ public class StoreTests : SceneTest
     [Fact]
     public void FiveFailsOfferASkipThatRunsItsAdThenOpensTheNextLevel()
     {
-        AfterTheLastVideo();
         Load("Main", 2f);
         Play(0);
         Lose();
@@ -262,7 +245,6 @@ public class StoreTests : SceneTest
     [Fact]
     public void ALockedLevelUnlocksAfterItsAd()
     {
-        AfterTheLastVideo();
         Load("Main", 2f);
         Do("tap UI/Main Menu/Buttons/Play", "wait 1", "tap " + string.Format(Level, 1, "Locked"), "wait 1");
         Assert.Equal("Watch a video to unlock this level?", Message);
@@ -274,7 +256,6 @@ public class StoreTests : SceneTest
     [Fact]
     public void BonusStarsRunTheirAdThenAddStars()
     {
-        AfterTheLastVideo();
         Load("Main", 2f);
         Play(0);
         Win();
@@ -286,7 +267,6 @@ public class StoreTests : SceneTest
     [Fact]
     public void AVideoRequestedWithinTwoSecondsOfTheLastFails()
     {
-        AfterTheLastVideo();
         Load("Main", 2f);
         Play(0);
         Win();
