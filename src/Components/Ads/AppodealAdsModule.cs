@@ -11,7 +11,7 @@ namespace com.fennenix.components.ads
     public class AppodealAdsModule : IRewardedVideoAdListener, ISkippableVideoAdListener
     {
         // The game's Appodeal app key; the stand-in accepts any.
-        const string AppKey = "colorfill.io";
+        const string AppKey = "game-app-key";
 
         static AppodealAdsModule instance;
 

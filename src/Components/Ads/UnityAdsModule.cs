@@ -9,7 +9,7 @@ namespace com.fennenix.components.ads
     public class UnityAdsModule
     {
         // The ids of the game's Unity Ads project; the stand-in accepts any.
-        const string GameId = "colorfill.io";
+        const string GameId = "game-id";
         const string RewardedPlacementId = "rewardedVideo";
 
         static UnityAdsModule instance;
