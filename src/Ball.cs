@@ -79,6 +79,11 @@ public class Ball : MonoBehaviour
 	/// </summary>
 	public int ColourType { get { return isJoker ? PotionaryGame.kJokerColourType : colourType; } }
 
+	/// <summary>
+	/// The colour the ball carries under a joker's; what a rollback gives back.
+	/// </summary>
+	public int OwnColourType { get { return colourType; } }
+
 	public int LaunchCount { get { return launchCount; } }
 
 	/// <summary>

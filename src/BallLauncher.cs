@@ -385,14 +385,13 @@ public class BallLauncher
 	}
 
     /// <summary>
-    /// Recolours inactive balls by their index in the queue; an index past the end of the queue
-    /// gets -1.
+    /// Recolours inactive balls with colours taken from the rebuilt queue, as ResetBall does.
     /// </summary>
     public void SwitchColour()
     {
         for (int i = 0; i < inActiveballs.Count; i++)
         {
-            inActiveballs[i].SetColourType(ballQueue.Peek(i));
+            inActiveballs[i].SetColourType(GetNewBall());
         }
     }
 	#endregion
@@ -620,6 +619,7 @@ public class BallLauncher
             memento.ballPoolSize = ballPoolSize;
             // totalBallPoolSize holds the same value as ballPoolSize.
             memento.totalBallPoolSize = ballPoolSize;
+            memento.ballColours = inActiveballs.ConvertAll(ball => ball.OwnColourType);
         }
 
         return memento;
@@ -638,6 +638,10 @@ public class BallLauncher
             initialExtraBallCount = m.initialExtraBallCount;
             initialBallPoolSize = m.initialBallPoolSize;
             ballPoolSize = m.ballPoolSize;
+            for (int i = 0; i < inActiveballs.Count && i < m.ballColours.Count; i++)
+            {
+                inActiveballs[i].SetColourType(m.ballColours[i]);
+            }
         }
     }
 
@@ -647,6 +651,7 @@ public class BallLauncher
     {
         public int initialExtraBallCount, powerUpExtraBallCount;
         public int initialBallPoolSize, ballPoolSize, totalBallPoolSize;
+        public List<int> ballColours;
 
         public BallLauncherMemento() : base((int)MementoType.kBallLauncher)
         {

@@ -52,7 +52,8 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 	private LevelID nextLevelID;
 	private ColorWheelScriptableObject circleDefinition;
 	private List<Colour> gameColours = new List<Colour>();
-	private float nextColourSwitchTime;
+	private float colourSwitchPlayTime;
+	private bool paused;
 	private bool saveScheduled;
 	private Action afterSave;
 
@@ -363,6 +364,7 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 	public void InitLevel()
 	{
 		CareTaker.ClearHistory();
+		Messenger.SendEvent(Events.kGameReset);
 
 		int assetIndex = Mathf.Clamp(nextLevelID.levelIndex, 0, (DemoMode ? levelManager.DemoLevelAssets.Count : LevelAssets.Count) - 1);
 		LevelScriptableObject asset = DemoMode ? levelManager.DemoLevelAssets[assetIndex] : LevelAssets[assetIndex];
@@ -384,7 +386,8 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 			coreFactory.AddBlockerConveyor(i, level.blockerConveyors[i], CopyGoals(level.blockerConveyors[i]));
 		}
 
-		nextColourSwitchTime = Time.time + level.SwitchColourInterval;
+		colourSwitchPlayTime = 0f;
+		paused = false;
 		LevelTransitionRequired = true;
 		Messenger.SendEvent(Events.kLevelLoaded, new EventData(levelID));
 	}
@@ -479,11 +482,13 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 			Save();
 		}
 
-		// The level's colours switch every SwitchColourInterval while it is played.
+		// The level's colours switch every SwitchColourInterval of play: not while paused, nor once
+		// the level is won or lost.
 		if (level != null && level.SwitchColours && level.SwitchColourInterval > 0f
-			&& stateMachine.IsInState(StateID.kPlay) && Time.time >= nextColourSwitchTime)
+			&& stateMachine.IsInState(StateID.kPlay) && !paused && !IsGameOver
+			&& (colourSwitchPlayTime += Time.deltaTime) >= level.SwitchColourInterval)
 		{
-			nextColourSwitchTime = Time.time + level.SwitchColourInterval;
+			colourSwitchPlayTime = 0f;
 			coreFactory.SwitchColours();
 			ballQueue.SwitchColours();
 			launcher.SwitchColour();
@@ -513,9 +518,11 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 				GoTo(StateID.kIdle);
 				break;
 			case Events.kGamePause:
+				paused = true;
 				PauseWheel();
 				break;
 			case Events.kGameResume:
+				paused = false;
 				UnPauseWheel();
 				break;
 			case Events.kAboutToLaunch:

@@ -72,7 +72,7 @@ public class UILevelButton : UIButton
             this.buttonType = Constants.LevelSaveState.kLocked;
             return;
         }
-        Text text = GetComponentInChildren<Text>();
+        Text text = GetComponentInChildren<Text>(true);
         if (text != null)
         {
             // Level indices are zero-based; the label shows them from 1.

@@ -612,11 +612,11 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 				AudioListener.pause = false;
 				if (string.IsNullOrEmpty(AdvertisementWrapper.LastErrorMessage)) {
 					UIMessagePanelView.ViewInfo vI = UIMessagePanelView.CreateErrorMessageView(LocalisedText.GetInstance()["RewardVideoError"]);
-					this.OnRewardRequest<LevelUnlockReward, LevelID>(data, vI);
+					this.OnRewardRequest<LevelUnlockReward, LevelID>(new EventData(data.GetData<RequestForUnlockLevelID>().Target), vI);
 				} else {
 					UIMessagePanelView.ViewInfo vI = UIMessagePanelView.CreateErrorMessageView(
 						AdvertisementWrapper.LastErrorMessage);
-					this.OnRewardRequest<LevelUnlockReward, LevelID>(data, vI);
+					this.OnRewardRequest<LevelUnlockReward, LevelID>(new EventData(data.GetData<RequestForUnlockLevelID>().Target), vI);
 				}
 		}));
 	}

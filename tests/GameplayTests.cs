@@ -86,7 +86,10 @@ public class GameplayTests : SceneTest
         Assert.Equal(2f / 3f, Find<UnityEngine.UI.Image>(completed + "/Stars").fillAmount, 3);
         Assert.NotNull(Host.Find("UI/Level Menu/Levels/Button Root i1 level 1/Level Button Active(Clone) 1 level 1"));
         Assert.NotNull(Host.Find("UI/Level Menu/Levels/Button Root i2 level 2/Level Button Locked(Clone) 2 level 2"));
-        Assert.Contains("text UI/Level Menu/Completion: 1/3", Show());
+        string shown = Show();
+        Assert.Contains("text UI/Level Menu/Completion: 1/3", shown);
+        Assert.Contains("text " + completed + "/Number: 1", shown);
+        Assert.Contains("text UI/Level Menu/Levels/Button Root i1 level 1/Level Button Active(Clone) 1 level 1/Number: 2", shown);
     }
 
     string Show()
@@ -140,14 +143,14 @@ public class GameplayTests : SceneTest
     public void AWrongColourIsAMissThatReturnsTheColourToTheQueue()
     {
         StartLevel(0);
-        Ball ball = ReadyBall();
-        int colour = ball.ColourType;
+        int colour = ReadyBall().ColourType;
 
         Shoot(FunnelNotFor(colour));
-
-        // The queue held no more colours, so the ball takes back only what the miss returned.
         Assert.Equal(2, Game.RemainingTargetCount);
-        Assert.Equal(colour, ball.ColourType);
+        Shoot(FunnelFor(ReadyBall().ColourType));
+
+        // The missed colour went back to the queue, behind the other one, and is played again.
+        Assert.Equal(colour, ReadyBall().ColourType);
     }
 
     [Fact]
@@ -208,16 +211,19 @@ public class GameplayTests : SceneTest
     {
         StartLevel(0);
         Shoot(FunnelFor(ReadyBall().ColourType));
+        while (!Game.Launcher.IsPoolEmpty) Shoot(FunnelNotFor(ReadyBall().ColourType));
 
-        Do("tap UI/In Game Menu/Pause", "wait 0.5", "tap UI/Pause Menu/Retry", "wait 3");
+        Do("wait 0.5", "tap UI/More Balls Menu/No Thanks", "wait 1", "tap UI/Fail Menu/Buttons/Retry", "wait 3");
         Assert.Equal(StateID.kPlay, GameState);
         Assert.Equal(2, Game.RemainingTargetCount);
         Assert.Equal(2, Funnels.Length);
+        Assert.Equal(0, Game.ScoreManager.CurrentScore);
 
         HitAll();
         Do("wait 2", "tap UI/Success Menu/Buttons/Next", "wait 3");
         Assert.Equal(1, Game.Level.Index);
         Assert.Equal(StateID.kGameMenuInGame, UIState);
+        Assert.Equal(0, Game.ScoreManager.CurrentScore);
 
         Do("tap UI/In Game Menu/Pause", "wait 0.5", "tap UI/Pause Menu/Home", "wait 3");
         Assert.Equal(StateID.kIdle, GameState);
@@ -248,12 +254,15 @@ public class GameplayTests : SceneTest
     {
         StartLevel(0);
         int balls = Game.Launcher.BallPoolSize;
-        Shoot(FunnelFor(ReadyBall().ColourType));
+        int colour = ReadyBall().ColourType;
+        Shoot(FunnelFor(colour));
 
         Do("tap UI/In Game Menu/Rollback", "tap UI/In Game Menu/Trigger Powerup", "wait 0.5");
 
         Assert.Equal(2, Game.RemainingTargetCount);
         Assert.Equal(balls, Game.Launcher.BallPoolSize);
+        Assert.Equal(0, Game.ScoreManager.CurrentScore);
+        Assert.Equal(colour, ReadyBall().ColourType);
     }
 
     [Fact]
@@ -274,11 +283,17 @@ public class GameplayTests : SceneTest
         StartLevel(2);
         int[] before = Funnels.Select(f => f.ColourType).ToArray();
 
+        Do("tap UI/In Game Menu/Pause", "wait 10");
+        Assert.Equal(before, Funnels.Select(f => f.ColourType).ToArray());
+        Do("tap UI/Pause Menu/Resume", "wait 1");
         Wait(Game.Level.SwitchColourInterval);
 
         Assert.NotEqual(before, Funnels.Select(f => f.ColourType).ToArray());
         Assert.All(Funnels, f => Assert.True(PotionaryGame.IsValidColour(f.ColourType)));
-        NoExceptions();
+        // The balls carry the new colours, once each: every shot hits and the level is won.
+        int spare = Game.Launcher.BallPoolSize - Game.RemainingTargetCount;
+        HitAll();
+        Assert.Equal(spare, Game.Launcher.BallPoolSize);
     }
 
     [Fact]

@@ -303,6 +303,14 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
+    public void TheHelpsShopPageOpensTheShop()
+    {
+        Load("Main");
+        Do("tap UI/Main Menu/Buttons/Help", "wait 1", "tap UI/Help/Window/Next", "tap UI/Help/Window/Next", "tap UI/Help/Window/Demo", "wait 1");
+        Assert.Equal(StateID.kGameMenuShop, UIState);
+    }
+
+    [Fact]
     public void TheLeaderboardNeedsASignedInPlayer()
     {
         Load("Main");

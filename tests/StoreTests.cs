@@ -225,6 +225,8 @@ public class StoreTests : SceneTest
         Do(Ok, "wait 1");
         Assert.Equal(StateID.kGameMenuInGame, UIState);
         Assert.Equal(3, Game.Launcher.BallPoolSize);
+        Win();
+        Assert.Equal(StateID.kGameMenuSuccess, UIState);
     }
 
     [Fact]
@@ -251,6 +253,11 @@ public class StoreTests : SceneTest
         Do(Yes, "wait 2");
         Assert.Equal("Level unlocked!", Message);
         Assert.True(LevelManager.LoadLevelSave(new LevelID(1, "Challenge")).Unlocked);
+
+        // A second video within two seconds fails; the game goes on with the level still locked.
+        Do(Ok, "wait 1", "tap " + string.Format(Level, 2, "Locked"), "wait 1", Yes, "wait 1");
+        Assert.False(LevelManager.LoadLevelSave(new LevelID(2, "Challenge")).Unlocked);
+        Assert.Equal(StateID.kGameMenuLevelSelect, UIState);
     }
 
     [Fact]

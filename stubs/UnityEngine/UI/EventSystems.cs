@@ -149,7 +149,10 @@ namespace UnityEngine.EventSystems
                     if (h != null && (b == null || b.isActiveAndEnabled)) handlers.Add(h);
                 }
                 if (handlers.Count == 0) continue;
-                foreach (T h in handlers) handle(h);
+                // As Unity's ExecuteEvents: an exception in a handler is logged and the rest go on.
+                foreach (T h in handlers)
+                    try { handle(h); }
+                    catch (Exception e) { PlayerLoop.Report(e); }
                 return t.gameObject;
             }
             return null;
