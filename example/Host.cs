@@ -90,7 +90,8 @@ public class Host
                 output.WriteLine("unknown command: " + command);
                 break;
         }
-        return true;
+        // Unity's player ends when the game quits.
+        return !Application.QuitRequested;
     }
 
     /// <summary>

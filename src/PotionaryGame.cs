@@ -55,6 +55,7 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 	private float colourSwitchPlayTime;
 	private bool paused;
 	private bool saveScheduled;
+	private bool winReported;
 	private Action afterSave;
 
 	static readonly Events[] myEvents = {
@@ -309,7 +310,28 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 			afterSave();
 			afterSave = null;
 		}
-		SendGamePlayAnalytics();
+		// The success screen saves again each time it comes back; the win is reported once.
+		if (!winReported)
+		{
+			winReported = true;
+			SendGamePlayAnalytics();
+			ReportScores();
+		}
+	}
+
+	/// <summary>
+	/// The two leaderboards: the levels completed and the challenge score, the sum of the best
+	/// scores of the challenge levels.
+	/// </summary>
+	void ReportScores()
+	{
+		int challengeScore = 0;
+		for (int i = 0; i < LevelAssets.Count; i++)
+		{
+			challengeScore += LevelManager.LoadLevelSave(new LevelID(i, "Challenge")).Score;
+		}
+		Social.ReportScore(LevelManager.GetCompletedLevelCount(), GPGSIds.leaderboard_total_levels_completed, reported => { });
+		Social.ReportScore(challengeScore, GPGSIds.leaderboard_challenge_score_leaderboard, reported => { });
 	}
 
 	/// <summary>
@@ -388,6 +410,7 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 
 		colourSwitchPlayTime = 0f;
 		paused = false;
+		winReported = false;
 		LevelTransitionRequired = true;
 		Messenger.SendEvent(Events.kLevelLoaded, new EventData(levelID));
 	}
@@ -541,6 +564,7 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 				break;
 			case Events.kBallTypeSelect:
 				productManager.SelectProduct(data.GetData<int>());
+				ProductManager.SaveProductPageOptions(ProductManager.GetProductPageOptions());
 				launcher.SelectBall(data.GetData<int>());
 				break;
 		}

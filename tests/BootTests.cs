@@ -117,9 +117,11 @@ public class BootTests : SceneTest
         var cache = (AssetBundleCacheInfo)Storage.Load("CACHE.Levels");
         Assert.Equal(1, cache.Version);
         Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Cache"), "1.bundle", SearchOption.AllDirectories));
-        Assert.Equal("1", ((ContentsUpdator.UpdateInfo)Storage.Load("CACHE.UPDATEINFO.Contents")).ContentsVersion);
+        Assert.Equal("1", ((ContentsUpdator.UpdateInfo)Storage.Load("CACHE.UPDATEINFO.updateinfo_essential_v2")).ContentsVersion);
         Do("tap UI/Main Menu/Buttons/Play", "wait 1");
         Assert.Equal(4, LevelButtons());
+        Do("tap UI/Level Menu/Back", "wait 1", "tap UI/Main Menu/Buttons/Settings", "wait 1");
+        Assert.Equal("Version 1.0.0 c1", Find<Text>("UI/Settings/Settings Panel/Version").text);
     }
 
     [Fact]
@@ -141,8 +143,8 @@ public class BootTests : SceneTest
     public void AnUpdateForANewerBinaryPromptsAndSkipGoesToMain()
     {
         Directory.CreateDirectory(Path.Combine(folder, "Android"));
-        File.WriteAllText(Path.Combine(folder, "Android", "Contents.txt"),
-            File.ReadAllText(Path.Combine(Contents, "Android", "Contents.txt")).Replace("\"1.0.0\"", "\"1.1.0\""));
+        File.WriteAllText(Path.Combine(folder, "Android", "updateinfo_essential_v2.txt"),
+            File.ReadAllText(Path.Combine(Contents, "Android", "updateinfo_essential_v2.txt")).Replace("\"1.0.0\"", "\"1.1.0\""));
         StartServer(folder);
         Storage.Save("LanguageSelected", true);
         SceneManager.Build(SceneTable.LogoScene);

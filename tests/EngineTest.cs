@@ -20,8 +20,14 @@ public abstract class EngineTest : IDisposable
         PlayerLoop.Reset();
         Messenger.ClearEventMessenger2();
         // A new run of the app has shown no advert yet; the wrapper keeps that in statics.
-        typeof(AdvertisementWrapper).GetField("lastRewardVideoPlayedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.MinValue);
+        ForgetTheLastVideo();
         typeof(AdvertisementWrapper).GetProperty("InterstitialCount").SetValue(null, 0);
+    }
+
+    /// <summary>As if the last rewarded video were long past: the wrapper times them by the real clock.</summary>
+    protected static void ForgetTheLastVideo()
+    {
+        typeof(AdvertisementWrapper).GetField("lastRewardVideoPlayedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.MinValue);
     }
 
     /// <summary>What a restart does to saved data: PlayerPrefs are read again from their file.</summary>

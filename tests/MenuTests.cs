@@ -153,6 +153,11 @@ public class MenuTests : SceneTest
         Do("tap UI/Main Menu/Buttons/Shop", "wait 1");
         Assert.Equal(Constants.ProductSaveState.kSelected, BallState(2));
         Assert.True(Ball(2).transform.Find("Flash").GetComponent<Image>().enabled);
+
+        // Kept without the shop being closed: after a restart the launcher has that ball.
+        RestartToMain();
+        Do("tap UI/Main Menu/Buttons/Play", "wait 1", "tap UI/Level Menu/Levels/Button Root i0 level 0/Level Button Completed(Clone) 0 level 0", "wait 3");
+        Assert.Equal("ball_02", Game.Launcher.Ball.SprRenderer.sprite.name);
     }
 
     [Fact]
@@ -311,11 +316,23 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void TheLeaderboardNeedsASignedInPlayer()
+    public void TheLeaderboardShowsTheScoresThatTheSignedInPlayersWinReported()
     {
         Load("Main");
-        Do("tap UI/Main Menu/Buttons/Leaderboard", "wait 1");
-        Assert.Equal("Please check your internet connection.", Text("UI/Message Panel/Window/Contents").Trim());
+        WinFirstLevel();
+        int score = LevelManager.LoadLevelSave(new LevelID(0, "Challenge")).Score;
+        Do("tap UI/Success Menu/Buttons/Home", "wait 3", "tap UI/Main Menu/Buttons/Leaderboard", "wait 1");
+        Assert.Contains("Social.ShowLeaderboardUI: " + GPGSIds.leaderboard_challenge_score_leaderboard + "=" + score
+            + ", " + GPGSIds.leaderboard_total_levels_completed + "=1", log);
+    }
+
+    [Fact]
+    public void TheBackKeyOnTheMainMenuAsksAndYesQuits()
+    {
+        Load("Main");
+        Do("back", "wait 1");
+        Assert.Equal("Quit the game?", Text("UI/Message Panel/Window/Contents").Trim());
+        Assert.False(Host.Execute("tap UI/Message Panel/Window/Buttons/Yes"));
     }
 
     [Fact]
@@ -351,6 +368,10 @@ public class MenuTests : SceneTest
         WinFirstLevel();
         Assert.Contains("Analytics.CustomEvent: ChallengeLevelCompleted {level=level1}", log);
         Assert.Contains("Analytics.CustomEvent: GamePlayGeneric {levelUnlocked=level1, levelProgress=level1, ballOwned=ball2}", log);
+        // The success screen comes back after a message panel; the win is still reported once.
+        Do("tap UI/Success Menu/More Stars", "wait 3", Ok, "wait 1");
+        Assert.Single(log, l => l.StartsWith("Analytics.CustomEvent: GamePlayGeneric"));
+        ForgetTheLastVideo();
 
         Do("tap UI/Success Menu/Buttons/Home", "wait 3", "tap UI/Main Menu/Buttons/Play", "wait 1",
             "tap UI/Level Menu/Levels/Button Root i2 level 2/Level Button Locked(Clone) 2 level 2", "wait 1",

@@ -35,7 +35,8 @@ namespace States
             Object.FindObjectOfType<ProductManager>().Reset();
             VectrosityRendererInstance.Init();
 
-            // The game's services: the store, the ads and the server clock.
+            // The game's services: the sign-in, the store, the ads and the server clock.
+            Social.localUser.Authenticate(signedIn => { });
             UnityIAPModule.GetInstance().Init();
             AdvertisementWrapper.Init();
             if (!UnityIAPModule.GetInstance().HasAdvertRemoved())

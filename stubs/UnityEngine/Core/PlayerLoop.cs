@@ -58,7 +58,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.LoadPending();
         }
 
-        /// <summary>Destroys every object (those kept across loads too) and clears time and schedules.</summary>
+        /// <summary>Destroys every object (those kept across loads too) and clears time, schedules and a quit request.</summary>
         public static void Reset()
         {
             foreach (GameObject go in sceneObjects.ToArray())
@@ -66,6 +66,7 @@ namespace UnityEngine
             sceneObjects.Clear(); behaviours.Clear(); awoken.Clear(); live.Clear(); started.Clear();
             coroutines.Clear(); invocations.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
             fixedSteps = 0;
+            Application.QuitRequested = false;
             Time.Reset();
             Resources.ClearCache();
             SceneManagement.SceneManager.Reset();

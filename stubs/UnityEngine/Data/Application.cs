@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Application (Unity engine): data folder, log callbacks; OpenURL and Quit only log and record what was asked.
+// Stand-in for UnityEngine.Application (Unity engine): data folder, log callbacks; OpenURL and Quit log and record what was asked
+// (the host program ends on a quit, as Unity's player does).
 using System;
 using System.Collections.Generic;
 using System.IO;
