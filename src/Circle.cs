@@ -114,6 +114,8 @@ public class Circle : IVectrosityRenderable
         set
         {
             myCircleData.lineWidthWorld = value;
+            if (circleLines == null)
+                return;
             for (int i = 0; i < circleLines.Count; i++)
             {
                 circleLines[i].lineWidth = LineWidthPixels;
@@ -266,8 +268,8 @@ public class Circle : IVectrosityRenderable
     }
 
     /// <summary>
-    /// Each existing point keeps its direction and is rescaled to Radius, which includes half the
-    /// line width. No points are added or removed.
+    /// Each existing point keeps its direction in the plane and its depth, and is rescaled to Radius,
+    /// which includes half the line width. No points are added or removed.
     /// </summary>
     public void RefreshRadius(float radius)
     {
@@ -287,7 +289,8 @@ public class Circle : IVectrosityRenderable
             List<Vector3> points = circlePart.points3;
             for (int j = 0; j < points.Count; j++)
             {
-                points[j] = points[j].normalized * Radius;
+                Vector2 planar = HelperMethods.V3ToV2(points[j]).normalized * Radius;
+                points[j] = new Vector3(planar.x, planar.y, points[j].z);
             }
         }
 
@@ -300,7 +303,7 @@ public class Circle : IVectrosityRenderable
     public CircleData GetCircleData()
     {
         CircleData newData = new CircleData();
-        if (circleLines.Count == 0)
+        if (circleLines == null || circleLines.Count == 0)
         {
             return null;
         }
@@ -310,9 +313,10 @@ public class Circle : IVectrosityRenderable
         newData.parent = vectorLine.drawTransform;
         newData.name = vectorLine.name;
         newData.smoothColour = vectorLine.smoothColor;
+        newData.joinsType = vectorLine.joins;
         newData.lineWidthWorld = LineWidthWorld;
         newData.circleType = CircleType;
-        newData.radius = Radius;
+        newData.radius = myCircleData.radius;
         newData.segments = SegmentsPerCircle;
         newData.useSolidColour = UseSolidColour;
         newData.solidColour = SolidColour;
@@ -551,7 +555,7 @@ public class Circle : IVectrosityRenderable
             {
                 // skip tiny segments as they don't end up rendering well, 
                 // and end up looking bad on lines touching
-                return;
+                continue;
             }
 
             PointGroup out1 = new PointGroup();
@@ -626,7 +630,7 @@ public class Circle : IVectrosityRenderable
             // kept as the end, one width and one colour are dropped to restore that rule.
             if (distance >= 0.05f)
             {
-                out1.points.Add(nextEdge.p2);
+                out1.points.Add(new Vector3(nextEdge.p2.x, nextEdge.p2.y, Z));
             }
             else
             {

@@ -138,6 +138,7 @@ public class CircleData : IEquatable<CircleData>
 		name = copy.name;
 
 		capsOn = copy.capsOn;
+		joinsType = copy.joinsType;
 
 		inited = true;
 	}

@@ -312,8 +312,8 @@ public static class HelperMethods
 
     public static Vector3 GetClosestPointOnLine(Vector3 vectorAOrigin, Vector3 vectorA, Vector3 point)
     {
-        Vector3 vector = point.normalized;
-        float d = Vector3.Dot(vector, vectorA);
+        Vector3 vector = vectorA.normalized;
+        float d = Vector3.Dot(point - vectorAOrigin, vector);
         Vector3 translationVectorA = vector * d;
         Vector3 pointOnA = vectorAOrigin + translationVectorA;
         return pointOnA;
@@ -343,7 +343,7 @@ public static class HelperMethods
         textMesh.transform.localScale = localScale;
 
         // Font
-        textMesh.font = Resources.Load<Font>("Arial.ttf");
+        textMesh.font = Resources.GetBuiltinResource<Font>("Arial.ttf");
         textMesh.alignment = TextAlignment.Center;
 
         return textMesh;
@@ -483,7 +483,11 @@ public static class HelperMethods
             return;
         }
 
-        if (r == max)
+        if (delta == 0f)
+        {
+            h = 0f;
+        }
+        else if (r == max)
         {
             h = (g - b) / delta;
         }

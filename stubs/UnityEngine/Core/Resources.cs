@@ -56,6 +56,16 @@ namespace UnityEngine
                 .SelectMany(e => e.Value).Select(file => LoadFile(file, typeof(T))).OfType<T>().ToArray();
         }
 
+        // Built-in resources ship with the engine, not in Resources; the one the game asks for, the
+        // Arial font, is a blank placeholder here, the same object for each call.
+        public static T GetBuiltinResource<T>(string path) where T : Object
+        {
+            if (path != "Arial.ttf") return null;
+            if (!cache.TryGetValue("builtin|" + path, out Object asset) || asset == null)
+                cache["builtin|" + path] = asset = new Font { name = "Arial" };
+            return asset as T;
+        }
+
         static Object LoadFile(string file, Type type)
         {
             string key = file + "|" + KindOf(file, type).FullName;
