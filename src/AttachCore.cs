@@ -379,12 +379,12 @@ public abstract class AttachCore : MonoBehaviour, IPoolable<AttachCore>, IEventL
 
   public List<Attachable> SetAttachmentCount(bool destroyAllAndRebuild, int count)
   {
-    this.attachmentCount = count;
-
     if (destroyAllAndRebuild)
     {
       this.RemoveAttachments();
     }
+
+    this.attachmentCount = count;
 
     this.CreateAttachments();
 

@@ -292,10 +292,14 @@ public abstract class Attachable : MonoBehaviour, IPoolable<Attachable>
   }
     
   /// <summary>
-  /// Setting null drops the reference without unlinking from the old goal.
+  /// Unlinks from the old goal first, so only the goal set here counts this attachable.
   /// </summary>
   public virtual void SetGoal(Goal goal)
   {
+    if (commonGoal != null && commonGoal != goal)
+    {
+      commonGoal.RemoveAttachableLink(this);
+    }
     commonGoal = goal;
     if (goal != null)
     {

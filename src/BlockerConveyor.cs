@@ -113,12 +113,15 @@ public class BlockerConveyor : AttachCore
 
     public void SetAttachmentPhysics ()
     {
-        // The pool is looked up by tag each call; if none is tagged, the warning is logged but the
-        // GetComponent call below still runs on the null result.
+        // The pool is looked up by tag each call; if none is tagged, the warning is logged and
+        // nothing more is done.
         GameObject blockerPool = GameObject.FindGameObjectWithTag ("Blocker Physics Pool");
 
         if (blockerPool == null)
+        {
             Debug.LogWarning("No Blocker Physics Pool found for Conveyor");
+            return;
+        }
 
         AttachmentPhysicsPool blocker = blockerPool.GetComponent<AttachmentPhysicsPool>();
 
@@ -512,8 +515,8 @@ public class BlockerConveyor : AttachCore
             if (tweener.XConst > 0)
             {
                 // Moving right: once a page has travelled a full screen width past the conveyor
-                // origin, it jumps to one width left of the other page, carrying the overshoot so
-                // the gap stays seamless.
+                // origin, it jumps to one width left of the other page, whose position already
+                // carries the overshoot, so the gap stays seamless.
                 Single distance = transform.localPosition.x + screenWidthInWorld - tweener.transform.localPosition.x;
 
                 if (distance <= 0.0f)
@@ -521,7 +524,7 @@ public class BlockerConveyor : AttachCore
                     Vector3 newPos = tweener.transform.localPosition;
                     // Index 1 - i only names the other page, which relies on there being exactly
                     // two pages.
-                    newPos.x = convChildren[i == 0 ? 1 : 0].transform.localPosition.x - screenWidthInWorld + distance;
+                    newPos.x = convChildren[i == 0 ? 1 : 0].transform.localPosition.x - screenWidthInWorld;
                     newPos.y = OuterRadius;
                     tweener.transform.localPosition = newPos;
                 }
@@ -535,7 +538,7 @@ public class BlockerConveyor : AttachCore
                 if (distance >= 0.0f)
                 {
                     Vector3 newPos = tweener.transform.localPosition;
-                    newPos.x = convChildren[i == 0 ? 1 : 0].transform.localPosition.x + screenWidthInWorld + distance;
+                    newPos.x = convChildren[i == 0 ? 1 : 0].transform.localPosition.x + screenWidthInWorld;
                     newPos.y = OuterRadius;
                     tweener.transform.localPosition = newPos;
                 }
@@ -663,7 +666,7 @@ public class BlockerConveyorSetup : CoreSetup
     {
         get
         {
-            HelperMethods.InstantiateListIfNeeded<AttachmentSetup>(attachmentSetupData);
+            attachmentSetupData = HelperMethods.InstantiateListIfNeeded<AttachmentSetup>(attachmentSetupData);
 
             return attachmentSetupData;
         }

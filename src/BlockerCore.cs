@@ -88,7 +88,10 @@ public class BlockerCore : AttachCore
         GameObject blockerPool = GameObject.FindGameObjectWithTag ("Blocker Physics Pool");
 
         if (blockerPool == null)
+        {
             Debug.LogWarning("No Blocker Physics Pool found");
+            return;
+        }
 
         AttachmentPhysicsPool blocker = blockerPool.GetComponent<AttachmentPhysicsPool>();
 

@@ -205,7 +205,7 @@ public class FunnelCore : AttachCore
 	public override void SetCoreMemberData (int index, ref CoreData data)
 	{
 		base.SetCoreMemberData (index, ref data);
-		innerCircleRadius = data.InnerCircleRadius;
+		InnerRadius = data.InnerCircleRadius;
 		
 		// Rotation settings go to the main core's transformer on the Z axis only, and a core
 		// without a transformer keeps its defaults.

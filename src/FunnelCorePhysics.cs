@@ -68,9 +68,8 @@ public class FunnelCorePhysics : CorePhysics {
         // when the rotation is clockwise, for example 30 degrees about -z gives r = -30.
         LeadingTransform.localRotation.ToAngleAxis(out angle, out axis);
         r = angle * axis.z;
-        // Rotate adds to the current rotation rather than setting it, so every re-enable turns
-        // this object by r again.
-        transform.Rotate(new Vector3(0, 0, r));
+        // Set rather than added, so every re-enable leaves this object at the same angle.
+        transform.localRotation = Quaternion.Euler(0, 0, r);
 
         if (FunnelCore != null) {
             FunnelCore.SetAttachmentPhysics();

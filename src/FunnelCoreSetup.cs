@@ -19,7 +19,7 @@ public class FunnelCoreSetup : CoreSetup {
         : base() {
 
         // Inside the constructor the field is still unassigned, so the helper is handed null here.
-        HelperMethods.InstantiateListIfNeeded(attachmentData, -1);
+        attachmentData = HelperMethods.InstantiateListIfNeeded(attachmentData, -1);
     }
 
     /// <summary>
@@ -44,7 +44,7 @@ public class FunnelCoreSetup : CoreSetup {
         coreMemberData.Init();
 
 
-        HelperMethods.InstantiateListIfNeeded(attachmentData, -1);
+        attachmentData = HelperMethods.InstantiateListIfNeeded(attachmentData, -1);
     }
 
     public void InitWithData(CoreSetup sampleData) {
@@ -74,7 +74,7 @@ public class FunnelCoreSetup : CoreSetup {
 
     public List<AttachmentSetup> AttachmentSetupData { 
         get { 
-            HelperMethods.InstantiateListIfNeeded(attachmentData, -1);
+            attachmentData = HelperMethods.InstantiateListIfNeeded(attachmentData, -1);
             return attachmentData;
         } 
     }

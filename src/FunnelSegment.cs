@@ -165,8 +165,7 @@ public class FunnelSegment
 		{
 			if (!Mathf.Approximately (normFilled, normActualFill)) 
 			{
-				// The animation always runs towards 1, whatever norm was requested, so animated
-				// emptying ends full.
+				// The animation runs from the fill last drawn to the one requested.
 				if (!instant)
 				    funnel.StartCoroutine (CRSegmentFill());
 				else
@@ -264,19 +263,21 @@ public class FunnelSegment
         fillingUp = true;
 
         float timeElapsed = 0;
+        float fromFill = normActualFill;
+        float toFill = normFilled;
 
-        // Time is measured from the first frame, so the ring reaches full fill in about secsToFill
-        // seconds whatever the frame rate.
+        // Time is measured from the first frame, so the ring reaches the requested fill in about
+        // secsToFill seconds whatever the frame rate.
         while (timeElapsed <= secsToFill)
         {
             timeElapsed += Time.deltaTime;
 
-            UpdateFill(timeElapsed/secsToFill);
+            UpdateFill(fromFill + (toFill - fromFill) * Mathf.Clamp01(timeElapsed/secsToFill));
 
             yield return new WaitForEndOfFrame();
         }
 
-        UpdateFill(1F);
+        UpdateFill(toFill);
 
         fillingUp = false;
     }

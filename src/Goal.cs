@@ -114,6 +114,6 @@ public class Goal :  IEquatable<Goal>{
 	public bool Equals(Goal other)
 	{
 		// A goal without a blueprint never equals anything, not even itself.
-		return other != null && Assert && ColourType == other.ColourType && myBlueprint.Equals (other.myBlueprint);
+		return other != null && Assert && other.Assert && ColourType == other.ColourType && myBlueprint.Equals (other.myBlueprint);
 	}
 }

@@ -120,7 +120,7 @@ public class ScoreManager : MonoBehaviour, MementoPattern.IOriginator, IEventLis
     {
         get
         {
-            return currentScore;
+            return currentDisplayedScore;
         }
     }
 
@@ -411,8 +411,9 @@ public class ScoreManager : MonoBehaviour, MementoPattern.IOriginator, IEventLis
             scoreAdditionMessageQueue.ClearMessageQueue ();
         }
 
-        // Resets the live score but not the queued display steps. The message queue above is
-        // cleared first.
+        // Drops the queued display steps too, so none is added to the zero shown.
+        scoreAdditionsQueue.Clear ();
+
         SetScore ( 0 );
 
         currentBestScore = 0;

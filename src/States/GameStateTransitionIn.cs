@@ -107,6 +107,12 @@ namespace States
 
             ScheduleInit();
 
+            // A new entry starts with no tween of the last one.
+            transitionActivated = false;
+            tweenIn = null;
+            tweenInRgd = null;
+            stateLifeTime = 0;
+
             // Runs before the level is built; Update retries when nothing was found.
             TransitionIn();
 
@@ -180,10 +186,9 @@ namespace States
                         {
                             blockerConveyors[i].CorePhysics.SetComponents(false);
                         }
-                        else
+                        else if (blockerConveyors[i].ConveyorPhysics != null)
                         {
-                            // Without CorePhysics the conveyor's own physics is used; here
-                            // ConveyorPhysics is not null-checked, unlike in Exit.
+                            // Without CorePhysics the conveyor's own physics is used.
                             blockerConveyors[i].ConveyorPhysics.Set(false);
 
                             blockerConveyors[i].ConveyorPhysics.SetComponents(false);

@@ -65,10 +65,16 @@ namespace States
                     tweensOut = inCurrentTransition;
 
                     for (int i = 0; i < tweensOut.Count; ++i)
+                    {
+                        this.stateLifeTime = tweensOut[i].TweenDuration;
                         tweensOut[i].SetToReverseIfTweening();
+                    }
 
-                    // This return skips the out tweens, the physics shutdown, launcher removal and
-                    // startTime, so startTime and stateLifeTime keep their earlier values.
+                    // This return skips the out tweens and the physics shutdown.
+                    if(launcher)
+                        ownerPanel.RemoveLauncher();
+
+                    startTime = Time.time;
                     return;
                 }
                 #endregion
@@ -159,15 +165,14 @@ namespace States
         {
             base.Update();
 
-            // The condition after this always holds, so the state leaves once stateLifeTime has
-            // passed, whether or not tweens are done.
+            // The state leaves once stateLifeTime has passed and no tween is still running.
             if (startTime + stateLifeTime < Time.time)
             {
                 //Makes sure that there isn't any unfinished transition tweens.
                 HotTweener tween = tweensOut != null ? tweensOut.Find(x => x != null && !x.IsTimeElapsed) : null;
                 HotTweenerRigidBody2D tweenRgd = tweenOutRgd != null ? tweenOutRgd.Find(x => x != null && !x.IsTimeElapsed) : null;
                 
-                if (tween != null || tweenRgd != null || (tween == null && tweenRgd == null))
+                if (tween == null && tweenRgd == null)
                 {
                     owner.SetNextState(NextStateID);
                 }
