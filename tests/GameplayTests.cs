@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using States;
 using UnityEngine;
 using Xunit;
@@ -39,13 +40,13 @@ public class GameplayTests : SceneTest
     }
 
     /// <summary>Launches, then the ball passes the funnel's entrance and reaches its core.</summary>
-    void Shoot(Funnel target)
+    void Shoot(Funnel target, float settle = 0.6f)
     {
         Do(Launch);
         Collider2D ball = InFlight().GetComponent<Collider2D>();
         PhysicsHost.Trigger(ball, target.Physics.GetComponentInChildren<FunnelEntrance>().GetComponent<Collider2D>(), true);
         PhysicsHost.Collide(ball, target.FunnelCore.FunnelCorePhysics.GetComponent<Collider2D>());
-        Wait(0.6f);
+        Wait(settle);
         NoExceptions();
     }
 
@@ -309,6 +310,122 @@ public class GameplayTests : SceneTest
         Assert.False(Game.DemoMode);
         Assert.Equal(StateID.kIdle, GameState);
         Assert.Equal(StateID.kGameMenuMain, UIState);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void CoresRebuildTheirFunnelsMoveGoalsAndTakeANewRadius()
+    {
+        StartLevel(0);
+        Funnel a = Funnels[0], b = Funnels[1];
+        Goal old = a.GetGoal();
+
+        a.SetGoal(b.GetGoal());
+        Assert.Equal(0, old.LinkedAttachmentCount);
+        Assert.Equal(2, b.GetGoal().LinkedAttachmentCount);
+
+        FunnelCore core = a.FunnelCore;
+        CoreData data = new CoreData();
+        data.InnerCircleRadius = 1.5f;
+        core.SetCoreMemberData(core.Index, ref data);
+        Assert.Equal(1.5f, core.PhysicsCore.GetComponent<CircleCollider2D>().radius);
+
+        Assert.Equal(3, core.SetAttachmentCount(true, 3).Count);
+        Assert.Equal(3, Funnels.Length);
+    }
+
+    [Fact]
+    public void GoalsAndSetupsWithoutDataStayUsable()
+    {
+        Assert.False(new Goal(new GoalBluePrint(0)).Equals(new Goal()));
+        Assert.Empty(new FunnelCoreSetup().AttachmentSetupData);
+    }
+
+    static float[] Fills(Funnel funnel)
+    {
+        var segments = (System.Collections.IList)typeof(FunnelGraphics).GetField("funnelSegments", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(funnel.FunnelGraphics);
+        return segments.Cast<FunnelSegment>().Select(s => s.NormFilled).ToArray();
+    }
+
+    [Fact]
+    public void AnAnimatedEmptyingEndsEmpty()
+    {
+        StartLevel(0);
+        Funnel target = FunnelFor(ReadyBall().ColourType);
+        Shoot(target, 2f);
+        Assert.Equal(new[] { 1f }, Fills(target));
+
+        target.FunnelGraphics.SetFillCount(0, false);
+        Wait(2f);
+
+        Assert.Equal(new[] { 0f }, Fills(target));
+    }
+
+    [Fact]
+    public void ARetryDropsTheScoreStillCountingUp()
+    {
+        StartLevel(0);
+        Shoot(FunnelFor(ReadyBall().ColourType), 0.1f);
+
+        Messenger.SendEvent(Events.kGameRetry);
+        Wait(3f);
+
+        Assert.Contains("text UI/In Game Menu/Score: 0", Show());
+    }
+
+    [Fact]
+    public void ConveyorPagesWrapWithoutAGap()
+    {
+        StartLevel(2);
+        TranslateOverTime[] pages = Object.FindObjectOfType<BlockerConveyor>().GetComponentsInChildren<TranslateOverTime>().Where(t => t.XConst != 0).ToArray();
+        float apart = Mathf.Abs(pages[0].transform.localPosition.x - pages[1].transform.localPosition.x);
+
+        for (int i = 0; i < 30; i++)
+        {
+            Wait(0.5f);
+            Assert.Equal(apart, Mathf.Abs(pages[0].transform.localPosition.x - pages[1].transform.localPosition.x), 3);
+        }
+    }
+
+    static HotTweener AddTransition(string name, float duration = 1f)
+    {
+        HotTweener tween = Game.CoreFactory.CoresParent.gameObject.AddComponent<HotTweener>();
+        tween.TweenName = name;
+        tween.TweenDuration = duration;
+        tween.TargetPosition = Vector3.up;
+        return tween;
+    }
+
+    [Fact]
+    public void LeavingDuringTheIntroPlaysItBackAndRemovesTheLauncher()
+    {
+        Load("Main");
+        HotTweener intro = AddTransition("Core Transition IN");
+        Messenger.SendEvent(Events.kGameStart, new EventData(new LevelID(0, "Challenge")));
+        Wait(0.5f);
+
+        Messenger.SendEvent(Events.kGameCancel);
+        Wait(0.2f);
+        Assert.Equal(StateID.kTransitionOut, GameState);
+        Assert.False(Game.Launcher.gameObject.activeSelf);
+
+        Wait(1.5f);
+        Assert.Equal(StateID.kIdle, GameState);
+        Assert.Equal(Vector3.zero, intro.transform.localPosition);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void LeavingALevelWaitsForItsOutroToEnd()
+    {
+        StartLevel(0);
+        HotTweener outro = AddTransition("Core Transition OUT", 2f);
+        AddTransition("Core Transition OUT");
+
+        Messenger.SendEvent(Events.kGameCancel);
+        while (GameState != StateID.kIdle) PlayerLoop.RunFrame();
+
+        Assert.True(outro.IsTimeElapsed && !outro.IsTweening);
         NoExceptions();
     }
 }
