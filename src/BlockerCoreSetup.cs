@@ -116,7 +116,7 @@ public class BlockerCoreSetup : CoreSetup
     {
         get
         {
-			HelperMethods.InstantiateListIfNeeded<BlockerSetup>(attachmentSetupData);
+			attachmentSetupData = HelperMethods.InstantiateListIfNeeded<BlockerSetup>(attachmentSetupData);
 
 			// Returns a new list, so adding or removing items on it does not change the stored
 			// setups.

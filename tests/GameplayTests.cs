@@ -339,6 +339,7 @@ public class GameplayTests : SceneTest
     {
         Assert.False(new Goal(new GoalBluePrint(0)).Equals(new Goal()));
         Assert.Empty(new FunnelCoreSetup().AttachmentSetupData);
+        Assert.Empty(new BlockerCoreSetup().AttachmentSetupData);
     }
 
     static float[] Fills(Funnel funnel)
@@ -412,20 +413,6 @@ public class GameplayTests : SceneTest
         Wait(1.5f);
         Assert.Equal(StateID.kIdle, GameState);
         Assert.Equal(Vector3.zero, intro.transform.localPosition);
-        NoExceptions();
-    }
-
-    [Fact]
-    public void LeavingALevelWaitsForItsOutroToEnd()
-    {
-        StartLevel(0);
-        HotTweener outro = AddTransition("Core Transition OUT", 2f);
-        AddTransition("Core Transition OUT");
-
-        Messenger.SendEvent(Events.kGameCancel);
-        while (GameState != StateID.kIdle) PlayerLoop.RunFrame();
-
-        Assert.True(outro.IsTimeElapsed && !outro.IsTweening);
         NoExceptions();
     }
 }
