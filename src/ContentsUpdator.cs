@@ -221,7 +221,7 @@ public sealed class ContentsUpdator : MonoBehaviour
 			throw new System.ArgumentException();
 		}
 		
-		for(int i = 0; i < ver1.Length; i ++)
+		for(int i = 0; i < ver1.Length && i < ver2.Length; i ++)
 		{
 			if(ver1[i] != "*" && ver2[i] != "*")
 			{
@@ -370,8 +370,13 @@ public sealed class ContentsUpdator : MonoBehaviour
 				UpdateProgress(string.Format("{0} ({1}/{2})", downloadingText, i, remoteUpdateInfo.UpdateTargets.Length));
 			}
 			
+			if(errored) yield break;
+			
 			// all assets updated successfuly
-			OnUpdateProgress(1.0f, string.Format("{1} ({0})", remoteUpdateInfo.ContentsVersion, LocalisedText.GetInstance()["ui_common_misc_updated"]));
+			if(OnUpdateProgress != null)
+			{
+				OnUpdateProgress(1.0f, string.Format("{1} ({0})", remoteUpdateInfo.ContentsVersion, LocalisedText.GetInstance()["ui_common_misc_updated"]));
+			}
 			
 			if(errored == false)
 			{

@@ -202,12 +202,12 @@ public class LevelManager : MonoBehaviour {
 			LevelID levelIndex = new  LevelID(LevelAssets[i].level.Index, LevelAssets[i].level.GameMode);
 			LevelManager.LevelSaveData levelSave = LevelManager.LoadLevelSave(levelIndex);
 			// Returns the index before the first locked level; if level 0 is locked this gives -1,
-			// and if all are unlocked it gives 0, not the last index.
+			// and if all are unlocked it gives the last index.
 			if (levelSave != null && !levelSave.Unlocked) {
 				return i - 1;
 			}
 		}
-		return 0;
+		return LevelAssets.Count - 1;
 	}
 
 	public int GetLatestLevelCompletedIndex(){
@@ -217,7 +217,7 @@ public class LevelManager : MonoBehaviour {
 				return i - 1;
 			}
 		}
-		return 0;
+		return LevelAssets.Count - 1;
 	}
 
 	public bool IsLevelCompleted(LevelID levelIndex){
@@ -410,12 +410,12 @@ public class LevelManager : MonoBehaviour {
 			return 0;
 		}
 
-		// The mode argument is not used for filtering; every mode's completed levels are counted.
+		// Only the completed levels of the given mode are counted; an empty mode means Challenge.
 		if (gameMode.Length == 0) {
 			gameMode = "Challenge";
 		}
 
-		return GetCompletedLevelCount();
+		return Get.LevelAssets.FindAll(x => x.level.GameMode == gameMode && GetPreloadedLevelSave(x.level.Index).Completed).Count;
 	}
 
 	/// <summary>
@@ -474,9 +474,9 @@ public class LevelManager : MonoBehaviour {
 		}
 
 		for (int i = 0; i < levelList.Count; i++) {
-			// Each level is overwritten with a fresh locked, zero-score record, keyed by its list
-			// position rather than its level index.
-			SaveLevel(new LevelManager.LevelSaveData(i, levelList[i].level.GameMode));
+			// Each level is overwritten with a fresh locked, zero-score record, keyed by its level
+			// index.
+			SaveLevel(new LevelManager.LevelSaveData(levelList[i].level.Index, levelList[i].level.GameMode));
 		}
 	}
 

@@ -61,7 +61,7 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 	static readonly Events[] myEvents = {
 		Events.kGameStart, Events.kLevelNext, Events.kGameRetry, Events.kFailedAndRetry, Events.kGameCancel,
 		Events.kGamePause, Events.kGameResume, Events.kAboutToLaunch, Events.kPowerUpTryApply,
-		Events.kLevelUnlockTryApply, Events.kProductUnlockTryApply, Events.kBallTypeSelect
+		Events.kLevelUnlockTryApply, Events.kProductUnlockTryApply, Events.kExtraStarsTryApply, Events.kBallTypeSelect
 	};
 
 	#region Statics
@@ -561,6 +561,10 @@ public class PotionaryGame : MonoBehaviour, IEventListener
 				break;
 			case Events.kProductUnlockTryApply:
 				UnlockProduct(data.GetData<int>());
+				break;
+			case Events.kExtraStarsTryApply:
+				ScoreManager.PurchaseManager.starCurrency.AddAmount(data.GetData<int>());
+				ScoreManager.UpdateTotalStars();
 				break;
 			case Events.kBallTypeSelect:
 				productManager.SelectProduct(data.GetData<int>());

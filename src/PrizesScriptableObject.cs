@@ -106,6 +106,10 @@ public class PrizesScriptableObject : ScriptableObject
         {
             DateTime start = new DateTime ( now.Year, monthStart, dayStart );
 
+            // On a day before this year's end date a span crossing New Year began last year.
+            if ( endDateIsNextYear && now < new DateTime ( now.Year, monthEnd, dayEnd ) )
+                start = start.AddYears ( -1 );
+
             return start;
         }
 
@@ -128,8 +132,8 @@ public class PrizesScriptableObject : ScriptableObject
         if ( AssertGivenTimeSpan )
         {
             // With endDateIsNextYear a span can cross New Year. For example, 20 Dec to 6 Jan ends
-            // on 6 Jan of the following year.
-            DateTime end = new DateTime ( endDateIsNextYear ? now.Year + 1 : now.Year, monthEnd, dayEnd );
+            // on 6 Jan of the following year, or of this year on a day before 6 Jan.
+            DateTime end = new DateTime ( endDateIsNextYear && now >= new DateTime ( now.Year, monthEnd, dayEnd ) ? now.Year + 1 : now.Year, monthEnd, dayEnd );
 
             return end;
         }

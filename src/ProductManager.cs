@@ -470,7 +470,7 @@ public class ProductManager : AssetManager
 			// another index updates that slot instead.
 			Get.saveData[toLoad.Index] = toLoad;
 		}
-		else
+		else if (toLoad == null)
 		{
 			// Else we'll build our own save...
 			toLoad = new ProductManager.ProductSaveData(productIndex);

@@ -85,12 +85,11 @@ public class StarCurrencyReward : Reward<int>{
 	}
 
 	/// <summary>
-	/// This reward sends the product unlock event, the same event as ProductUnlockReward, with the
-	/// star amount as its data.
+	/// This reward sends the extra stars event with the star amount as its data.
 	/// </summary>
 	public override void ActivateReward (object obj){
 		base.ActivateReward (obj);
 
-		Messenger.SendEvent(Events.kProductUnlockTryApply, new EventData(reward));	
+		Messenger.SendEvent(Events.kExtraStarsTryApply, new EventData(reward));	
 	}
 }

@@ -52,6 +52,29 @@ public class BootTests : SceneTest
         return SceneManager.CurrentScene == scene;
     }
 
+    /// <summary>The example's contents, served with one text of its update info changed.</summary>
+    void StartServerWithUpdateInfo(string from, string to)
+    {
+        foreach (string file in Directory.GetFiles(Contents, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(folder, Path.GetRelativePath(Contents, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.WriteAllText(copy, Path.GetFileName(file) == "updateinfo_essential_v2.txt" ? File.ReadAllText(file).Replace(from, to) : File.ReadAllText(file));
+        }
+        StartServer(folder);
+    }
+
+    /// <summary>The updater as a caller that sets no progress listener starts it: its completions and errors.</summary>
+    static int[] RunUpdator()
+    {
+        int[] calls = new int[2];
+        ContentsUpdator updator = new GameObject("Updator").AddComponent<ContentsUpdator>();
+        updator.CurrentAppPreference = Resources.Load<AppPreference>("AppPreference");
+        updator.Init(new[] { "updateinfo_essential_v2" }, () => calls[0]++, error => calls[1]++);
+        Host.Wait(5f);
+        return calls;
+    }
+
     static void BootToMain()
     {
         Storage.Save("LanguageSelected", true);
@@ -173,5 +196,67 @@ public class BootTests : SceneTest
         DateTime expiry = SecureTimestamp.GetExpiredAt((ulong)Storage.Load(Constants.StorageKeys.kJokerballPowerupTimestamp));
         DateTime created = expiry.AddMinutes(-JsonDataBase.GetInstance().ColorfillPreference.JokerballReplenishInMin);
         Assert.InRange((created.ToUniversalTime() - serverTime).TotalSeconds, 0, 8);
+    }
+
+    [Fact]
+    public void AnUpdateForAShorterBinaryVersionIsDownloaded()
+    {
+        StartServerWithUpdateInfo("\"1.0.0\"", "\"1.0\"");
+        BootToMain();
+        Do("tap UI/Main Menu/Buttons/Play", "wait 1");
+
+        Assert.Equal(4, LevelButtons());
+    }
+
+    [Fact]
+    public void TheUpdaterCompletesOnceWithoutAProgressListener()
+    {
+        StartServer(Contents);
+
+        Assert.Equal(new[] { 1, 0 }, RunUpdator());
+        NoExceptions();
+    }
+
+    [Fact]
+    public void AFailedLastDownloadIsReportedAsAnErrorOnly()
+    {
+        StartServerWithUpdateInfo("[\"levels\"]", "[\"missing\"]");
+
+        Assert.Equal(new[] { 0, 1 }, RunUpdator());
+        Assert.Null(Storage.Load("CACHE.UPDATEINFO.updateinfo_essential_v2"));
+    }
+
+    [Fact]
+    public void APrizeSpanAcrossNewYearHoldsOnAJanuaryDay()
+    {
+        StartServer(Contents);
+        server.ClockTime = new DateTime(2031, 1, 3, 12, 0, 0, DateTimeKind.Utc);
+        BootToMain();
+
+        PrizesScriptableObject prizes = ScriptableObject.CreateInstance<PrizesScriptableObject>();
+        prizes.dayStart = 20;
+        prizes.monthStart = 12;
+        prizes.dayEnd = 6;
+        prizes.monthEnd = 1;
+        prizes.endDateIsNextYear = true;
+        DateTime now = ServerClock.GetInstance().Now;
+
+        Assert.True(prizes.GetStartDateTime() < now && prizes.GetEndDateTime() > now);
+    }
+
+    [Fact]
+    public void AStarRewardAddsItsStars()
+    {
+        Load(SceneTable.MainScene, 2f);
+        PurchaseManager purchases = PotionaryGame.Get.ScoreManager.PurchaseManager;
+        int stars = purchases.StarCount;
+
+        StarCurrencyReward reward = new StarCurrencyReward();
+        reward.Set(3);
+        reward.ActivateReward(null);
+
+        NoExceptions();
+        Assert.Equal(stars + 3, purchases.StarCount);
+        Assert.False(ProductManager.LoadProductSave(3).Unlocked);
     }
 }

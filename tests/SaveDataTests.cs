@@ -61,4 +61,41 @@ public class SaveDataTests : EngineTest
         Assert.False(never.Unlocked || never.Completed);
         Assert.Equal(3, never.LevelIndex);
     }
+
+    [Fact]
+    public void LevelProgressIsReportedByModeAndDeletedByLevelIndex()
+    {
+        LevelManager manager = new GameObject("Level Manager").AddComponent<LevelManager>();
+        manager.Reset();
+        foreach (LevelScriptableObject asset in manager.LevelAssets)
+        {
+            var record = new LevelManager.LevelSaveData(asset.level.Index, asset.level.GameMode);
+            record.SetData(asset.level.Index, asset.level.GameMode, true, true, 100, 1, false);
+            LevelManager.SaveLevel(record);
+        }
+
+        // Every level unlocked and completed: the latest of each is the last level.
+        Assert.Equal(2, manager.GetLatestLevelUnlockIndex());
+        Assert.Equal(2, manager.GetLatestLevelCompletedIndex());
+        Assert.Equal(3, LevelManager.GetCompletedLevelCount("Challenge"));
+        Assert.Equal(0, LevelManager.GetCompletedLevelCount("Endless"));
+
+        LevelManager.DeleteGivenSaveData(manager.LevelAssets.GetRange(2, 1));
+        Assert.False(LevelManager.LoadLevelSave(new LevelID(2, "Challenge")).Completed);
+        Assert.True(LevelManager.LoadLevelSave(new LevelID(0, "Challenge")).Completed);
+    }
+
+    [Fact]
+    public void AnUnlockedProductIsReadBackBeforeTheManagerIsReset()
+    {
+        new GameObject("Product Manager").AddComponent<ProductManager>();
+        var save = new ProductManager.ProductSaveData(2);
+        save.SetData(2, true);
+        ProductManager.SaveProduct(save);
+
+        Restart();
+        new GameObject("Product Manager").AddComponent<ProductManager>();
+
+        Assert.True(ProductManager.LoadProductSave(2).Unlocked);
+    }
 }
