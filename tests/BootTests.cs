@@ -259,4 +259,17 @@ public class BootTests : SceneTest
         Assert.Equal(stars + 3, purchases.StarCount);
         Assert.False(ProductManager.LoadProductSave(3).Unlocked);
     }
+
+    [Fact]
+    public void ALockedSelectedBallGivesWayToTheFirst()
+    {
+        Load(SceneTable.MainScene, 2f);
+        ProductManager.ProductPageSettings options = ProductManager.GetProductPageOptions();
+        options.selectedProductIndex = 2;
+
+        ProductManager.UpdateProductProgress(PotionaryGame.Get.ProductAssets);
+
+        NoExceptions();
+        Assert.Equal(0, options.selectedProductIndex);
+    }
 }
