@@ -67,7 +67,7 @@ public class AudioController : MonoBehaviour
 
     public string CurrentClipName
     {
-        get { return audioSourceRef.clip.name; }
+        get { return (audioSourceRef != null && audioSourceRef.clip != null) ? audioSourceRef.clip.name : null; }
     }
     #endregion
 

@@ -53,6 +53,8 @@ public class LevelSelectionFiller : SelectionFiller
 		
         int numComplete = 0;
 		int totalStars = 0;
+		// Buttons exist only for levels that got one, so they are taken in turn.
+		int buttonIndex = 0;
 
 		for( int i = 0; i < assets.Count; i++ ) 
         {
@@ -76,11 +78,11 @@ public class LevelSelectionFiller : SelectionFiller
 			UILevelButton uiLevelButton = null;
 			RectTransform buttonRoot = null;
 	
-			// Buttons are matched to assets by index; a button of the wrong state is destroyed,
+			// Buttons are matched to levels in order; a button of the wrong state is destroyed,
 			// but its root is reused for the replacement.
-			if ( i < levelButton.Length ) 
+			if ( buttonIndex < levelButton.Length ) 
             {
-				uiLevelButton = levelButton[i];
+				uiLevelButton = levelButton[buttonIndex++];
                 buttonRoot = uiLevelButton.transform.parent as RectTransform;
 				
                 if( uiLevelButton.ButtonType != (int)currentSaveState ) 

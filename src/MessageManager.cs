@@ -122,8 +122,8 @@ public class MessageManager : MonoBehaviour
               messageBehaviours = new UIMessageBehaviourDictionary();
            }
 
-            // Add throws if the key is already present, which is what happens when a cached null
-            // is loaded again.
+            // A cached null is replaced, as Add throws if the key is already present.
+            messageBehaviours.Remove(behaviourType);
             messageBehaviours.Add(behaviourType, scriptObj);
         }
 

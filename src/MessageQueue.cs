@@ -124,6 +124,9 @@ public class MessageQueue: MonoBehaviour
         if ((textBox.Item != null) && (info.Text != null) && (info.Text.Length > 0) && gameObject.activeInHierarchy && gameObject.activeSelf)
         {
             textBox.Item.SetText(info.Text);
+            // The label's own maximum size, read from the first label shown, is the default.
+            if (defaultFontSize == 0)
+                defaultFontSize = textBox.Item.ResizeTextMaxSize;
             // Every size currently scales by 1, so the size has no effect.
             textBox.Item.ResizeTextMaxSize = Mathf.RoundToInt(defaultFontSize * SwitchSizes(info.Size));
 
@@ -162,6 +165,8 @@ public class MessageQueue: MonoBehaviour
             if ((info.Text != null) && (info.Text.Length > 0) && gameObject.activeInHierarchy && gameObject.activeSelf)
             {
                 textBox.Item.SetText(info.Text);
+                if (defaultFontSize == 0)
+                    defaultFontSize = textBox.Item.ResizeTextMaxSize;
                 textBox.Item.ResizeTextMaxSize = Mathf.RoundToInt(defaultFontSize * SwitchSizes(info.Size));
 
                 if (maxMessageDuration > 0f)

@@ -384,9 +384,8 @@ public class ProductSelectionFiller : SelectionFiller
 
         for (int i = 0; i < finalProductbuttonList.Count; ++i)
         {
-            // Positions in finalProductbuttonList are read as positions in productSortOrder, so
-            // productSortOrder needs at least as many entries as that list.
-            switch (productSortOrder[i])
+            // finalProductbuttonList holds each category's buttons at the category's enum value.
+            switch ((ProductUnlockCategory)i)
             {
                 case ProductUnlockCategory.kStarCost:
                     SetButtonsAsStarCostButtons(finalProductbuttonList[i]);
@@ -397,7 +396,7 @@ public class ProductSelectionFiller : SelectionFiller
                 case ProductUnlockCategory.kLevelTotal:
                     SetButtonsAsLevelTotalButtons(finalProductbuttonList[i]);
                     break;
-            }// switch(productSortOrder[i])
+            }// switch((ProductUnlockCategory)i)
         } // for (int i = 0; i < finalProductbuttonList.Count; ++i)
     }
 
@@ -697,6 +696,9 @@ public class ProductSelectionFiller : SelectionFiller
             {
                 for (int j = 0; j < existingButtons[i].Count; ++j)
                 {
+                    // An asset that got no button leaves an empty slot.
+                    if (existingButtons[i][j] == null)
+                        continue;
                     int itemIndex = existingButtons[i][j].MyAsset.Index;
                     if (!unavilableCheckDic.ContainsKey(itemIndex) || !unavilableCheckDic[itemIndex])
                     {

@@ -46,8 +46,9 @@ public class TimerPanel : MonoBehaviour {
 	        	timer = DestinationTime - ServerClock.GetInstance().Now;
 		        // The first tick runs at once, so a destination 10 seconds away shows 9
 		        // immediately.
-		        CountTimer();
+		        // The repeat is scheduled first, so a first tick that expires cancels it.
 		        InvokeRepeating("CountTimer", 1.0f, 1.0f);
+		        CountTimer();
 				Components.NotReady.enabled = false;
 			}
 		} else {
@@ -56,8 +57,8 @@ public class TimerPanel : MonoBehaviour {
             // Drops the local milliseconds so the countdown starts on whole seconds.
             time = new System.DateTime(time.Year, time.Month, time.Day, time.Hour, time.Minute, time.Second);
             timer = DestinationTime - time;
-			CountTimer();
 			InvokeRepeating("CountTimer", 1.0f, 1.0f);
+			CountTimer();
 			Components.NotReady.enabled = false;
 		}
     }

@@ -516,7 +516,7 @@ public class UIDailyPrize : MonoBehaviour
 		}
 		else
 		{
-			if (usedScriptableObject != null && usedScriptableObject.linkedPrizeProductIndices != null && usedScriptableObject.linkedPrizeProductIndices.Length > 0)
+			if (prizesScriptableObject != null && prizesScriptableObject.linkedPrizeProductIndices != null && prizesScriptableObject.linkedPrizeProductIndices.Length > 0)
 			{
 				if (lockedProductsFound != null && lockedProductsFound.Count > 0)
 				{

@@ -93,6 +93,8 @@ public class UIIngameView : MonoBehaviour, IEventListener
                 {
                     Rollback.Checker.ResetChecker();
                     PotionaryGame.Get.Launcher.ToggleRollbackBall(Rollback.Checker.IsChecked);
+                    LaunchButtonObject.SetActive(true);
+                    TriggerPowerupButtonObject.SetActive(false);
                 }
 
                 PotionaryGame.Get.Launcher.ToggleJokerBall(Jokerball.Checker.IsChecked);

@@ -185,10 +185,11 @@ public class UIMessagePanelView : MonoBehaviour
 
         ButtonDisplay = info.ButtonDisplay;
 
+        // An earlier message's auto-hide timer is cancelled, as any of the three button actions
+        // cancels it.
+        CancelInvoke("AutoHideInvoke");
         if (info.AutoHideAfterSeconds > 0)
         {
-            // Auto-hide is cancelled by any of the three button actions, but not by SetViewInfo
-            // itself, so a second SetViewInfo can leave an earlier timer running.
             Invoke("AutoHideInvoke", info.AutoHideAfterSeconds);
         }
 

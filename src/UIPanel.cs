@@ -53,8 +53,11 @@ public class UIPanel
 			
 			if (prefab != null)
 			{	
-				// Assumes panelObjects has at least as many slots as prefabPaths; a shorter array
-				// throws here.
+				// A shorter panelObjects array grows to one slot per prefab path.
+				if (panelObjects.Length <= index)
+				{
+					System.Array.Resize(ref panelObjects, prefabPaths.Count);
+				}
 				panelObjects[index] = GameObject.Instantiate<GameObject> ( prefab );
 				// Keeps world position while parenting, then resets local position and scale so
 				// the panel sits at the manager's origin.

@@ -80,8 +80,8 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 
 	/// <summary>
 	/// Remembers which state opened the shop, IAP or powerups panel, keyed by that panel, so
-	/// OnShopClose can return there. Only one entry per panel can exist, because Dictionary.Add
-	/// throws on a duplicate key.
+	/// OnShopClose can return there. Only one entry per panel exists: a new open replaces an
+	/// entry that a close other than OnShopClose left behind.
 	/// </summary>
 	private Dictionary<UIPanels, StateID> customOriginStates = new Dictionary<UIPanels, StateID>();
 
@@ -256,8 +256,7 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 		UIPanels p = ((UIState)StateFactory.GetState(StateMachine.CurrentStateID, StateMachine)).MyPanelID;
 		if (customOriginStates.Count > 0 && customOriginStates.TryGetValue(p, out outputID)) {
 			StateMachine.SetNextState(outputID);
-			// The stored origin is removed after use, so the next shop open can Add its key again
-			// without throwing.
+			// The stored origin is removed after use.
 			customOriginStates.Remove(p);
 		} else {
 			SetIdle(data);
@@ -449,10 +448,10 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 	void SetupPowerupTimestamp(string timestampName, double lifetime) {
 
 		// Waits for the server clock so the timestamp is not based on unsynced time. Invoke can
-		// only call a method without arguments, so this retry runs the method by name without
-		// timestampName or lifetime.
+		// only call a method without arguments, so the retry is a coroutine that keeps
+		// timestampName and lifetime.
 		if(!ServerClock.GetInstance().IsSynced){
-			Invoke("SetupPowerupTimestamp", 1.0f);
+			StartCoroutine(RetrySetupPowerupTimestamp(timestampName, lifetime));
 			return;
 		}
 
@@ -460,6 +459,11 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 			timestampName,
 			SecureTimestamp.Create(ServerClock.GetInstance().Now, lifetime));
 
+	}
+
+	System.Collections.IEnumerator RetrySetupPowerupTimestamp(string timestampName, double lifetime) {
+		yield return new WaitForSeconds(1.0f);
+		SetupPowerupTimestamp(timestampName, lifetime);
 	}
 
 	/// <summary>
@@ -846,11 +850,11 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 	}
 	
 	private void OnShopRequest(EventData data) {
-		// The current state is read before it changes, so the shop knows where to return. The Add
-		// throws if a shop origin is still stored from an open that never closed.
+		// The current state is read before it changes, so the shop knows where to return. It
+		// replaces a shop origin still stored from an open that never closed.
 		StateID returnID = StateMachine.CurrentStateID;
 		StateMachine.SetNextState(StateID.kGameMenuShop);
-		customOriginStates.Add(UIPanels.kGameShopPanel, returnID);
+		customOriginStates[UIPanels.kGameShopPanel] = returnID;
 	}
 	#endregion
 
@@ -879,7 +883,7 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 	private void OnIAPShopRequest(EventData data) {
 		StateID returnID = StateMachine.CurrentStateID;
 		StateMachine.SetNextState(StateID.kGameMenuIAP);
-		customOriginStates.Add(UIPanels.kIAPPanel, returnID);
+		customOriginStates[UIPanels.kIAPPanel] = returnID;
 	}
 
 	/// <summary>
@@ -1255,7 +1259,7 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 		StateMachine.SetNextState(StateID.kGameMenuPowerup);
 		// Shares the origin map with the shop. The stored entry is only used and removed through
 		// OnShopClose.
-		customOriginStates.Add(UIPanels.kPowerups, returnID);
+		customOriginStates[UIPanels.kPowerups] = returnID;
 
 		return;
 	}

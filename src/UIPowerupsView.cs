@@ -153,9 +153,8 @@ public class UIPowerupsView : MonoBehaviour
         target.Timer.WhenTimerExpiredAction =
             () =>
             {
-                // CancelInvoke clears every pending Invoke on this view, including a Setup retry
-                // or a pending refill handler.
-                CancelInvoke();
+                // Clears a pending Setup retry; a pending refill handler still runs.
+                CancelInvoke("Setup");
                 SetupReplenishButton(target, false);
             };
 

@@ -378,4 +378,167 @@ public class MenuTests : SceneTest
             "tap UI/Message Panel/Window/Buttons/Yes", "wait 2");
         Assert.Contains("Analytics.CustomEvent: ChallengeLevelSkipped {level=level2}", log);
     }
+
+    [Fact]
+    public void JokerballCheckedAfterRollbackLeavesTheLaunchButtonAndMessagesShowAtTheLabelsSize()
+    {
+        Load("Main");
+        Do("tap UI/Main Menu/Buttons/Play", "wait 1", "tap UI/Level Menu/Levels/Button Root i0 level 0/Level Button Active(Clone) 0 level 0", "wait 3",
+            "tap UI/In Game Menu/Rollback", "tap UI/In Game Menu/Jokerball");
+        Assert.NotNull(Host.Find("UI/In Game Menu/Launch"));
+        Assert.Null(Host.Find("UI/In Game Menu/Trigger Powerup"));
+        Do("tap UI/In Game Menu/Launch", "wait 0.1");
+        Assert.Single(Object.FindObjectsOfType<Ball>(), b => b.StateMachine.IsInState(StateID.kBallStateJokerLaunched));
+
+        MessageManager.Get.DisplayMessage2("Go", Constants.UIMessageBehaviours.kGameInfo);
+        Wait(0.1f);
+        UIText shown = Host.Find("UI/In Game Menu/Messages").GetComponentsInChildren<UIText>().Single(t => t.GetComponent<Text>().text != "");
+        Assert.Equal(60, shown.ResizeTextMaxSize);
+    }
+
+    [Fact]
+    public void AMessageSetOverAnAutoHidingOneStaysAndTheShopOpensAgainAfterAMenuCancel()
+    {
+        Load("Main");
+        bool hidden = false;
+        var first = UIMessagePanelView.CreateNotifyMessageView("", "First");
+        first.AutoHideAfterSeconds = 1f;
+        first.AutoHideAction = args => hidden = true;
+        Messenger.SendEvent(Events.kShowMessagePanel, new EventData(first));
+        Wait(0.5f);
+        Object.FindObjectOfType<UIMessagePanelView>().SetViewInfo(UIMessagePanelView.CreateNotifyMessageView("", "Second"));
+        Wait(2f);
+        Assert.False(hidden);
+        Assert.Equal("Second", Text("UI/Message Panel/Window/Contents"));
+        Do(Ok, "wait 1");
+
+        Do("tap UI/Main Menu/Buttons/Shop", "wait 1");
+        Messenger.SendEvent(Events.kMenuCancel);
+        Do("wait 1", "tap UI/Main Menu/Buttons/Shop", "wait 1");
+        Assert.Equal(StateID.kGameMenuShop, UIState);
+        Do("tap UI/Shop/Close", "wait 1");
+        Assert.Equal(StateID.kGameMenuMain, UIState);
+    }
+
+    [Fact]
+    public void ThePowerUpRefilledByAnAdIsReadyEvenWhenItsTimerRunsOutDuringTheWait()
+    {
+        LoadOnline();
+        Storage.Save(Constants.StorageKeys.kJokerballPowerupTimestamp, SecureTimestamp.Create(ServerClock.GetInstance().Now, 2.0 / 60));
+        Do("tap UI/Main Menu/Buttons/Power-ups", "wait 0.5", "tap UI/Power-ups/Jokerball/Timer/Refill", "wait 3");
+
+        Assert.Null(Host.Find("UI/Loading"));
+        Assert.False(AudioListener.pause);
+        Assert.False(Storage.Exist(Constants.StorageKeys.kJokerballPowerupTimestamp));
+    }
+
+    [Fact]
+    public void APowerUpUsedBeforeTheClockSyncsStartsItsRechargeOnceItDoes()
+    {
+        Load("Main");
+        Do("tap UI/Main Menu/Buttons/Play", "wait 1", "tap UI/Level Menu/Levels/Button Root i0 level 0/Level Button Active(Clone) 0 level 0", "wait 3",
+            "tap UI/In Game Menu/Jokerball", "tap UI/In Game Menu/Launch", "wait 1");
+        Assert.False(Storage.Exist(Constants.StorageKeys.kJokerballPowerupTimestamp));
+
+        Online();
+        ServerClock.GetInstance().RetrySync();
+        Answer();
+        Wait(1f);
+        Assert.True(Storage.Exist(Constants.StorageKeys.kJokerballPowerupTimestamp));
+    }
+
+    [Fact]
+    public void TheMysterySegmentOfASeasonalWheelUnlocksTheLinkedBall()
+    {
+        var seasonal = ScriptableObject.CreateInstance<PrizesScriptableObject>();
+        seasonal.forceUseDuringGivenTimeSpan = true;
+        seasonal.dayStart = seasonal.monthStart = seasonal.dayEnd = seasonal.monthEnd = 1;
+        seasonal.endDateIsNextYear = true;
+        seasonal.mysteryPrize = new PrizesScriptableObject.Prize { weight = 1 };
+        seasonal.linkedPrizeProductIndices = new int[0];
+        ObjectHolder.GetInstance().PrizeCollectionAssetBundleObjects = new Object[] { seasonal };
+        try
+        {
+            LoadOnline();
+            Do("tap UI/Main Menu/Buttons/Daily Prize", "wait 1", "tap UI/Daily Prize/Spin", "wait 6", Ok, "wait 1");
+            Assert.True(ProductManager.LoadProductSave(3).Unlocked);
+        }
+        finally
+        {
+            ObjectHolder.GetInstance().PrizeCollectionAssetBundleObjects = null;
+        }
+    }
+
+    [Fact]
+    public void TheShopFillsWithAShortSortOrderAndAProductThatHasNoSave()
+    {
+        Load("Main");
+        ProductSelectionFiller filler = Host.Find("UI").GetComponentInChildren<ProductSelectionFiller>(true);
+        typeof(ProductSelectionFiller).GetField("productSortOrder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(filler, new List<ProductSelectionFiller.ProductUnlockCategory> { ProductSelectionFiller.ProductUnlockCategory.kStarCost, ProductSelectionFiller.ProductUnlockCategory.kNone });
+        GiveStars(12);
+        Do("tap UI/Main Menu/Buttons/Shop", "wait 1");
+        Assert.Equal(1f, Host.Find("UI/Shop/Products").GetComponentsInChildren<UIProductButton>().Single(b => b.MyAsset.index == 1).GetComponent<Image>().color.a);
+
+        var noSave = ScriptableObject.CreateInstance<ProductScriptableObject>();
+        noSave.index = -1;
+        Game.ProductAssets.Add(noSave);
+        RestartToMain();
+        Game.ProductAssets.Add(noSave);
+        Do("tap UI/Main Menu/Buttons/Shop", "wait 1");
+        Assert.Equal(StateID.kGameMenuShop, UIState);
+    }
+
+    [Fact]
+    public void TheMenuTransitionInShowsItsPanelFromBlack()
+    {
+        Load("Main");
+        StateMachine ui = Host.Find("UI").GetComponent<StateMachine>();
+        SimpleGraphic overlay = ui.gameObject.AddComponent<SimpleGraphic>();
+        ui.SetNextState(StateID.kGameMenuTransitionIn);
+        var transition = (GameStateMenuTransitionIn)ui.GetNextState();
+        transition.SetFinalState(StateID.kGameMenuSettings);
+        transition.SetPanels(UIPanelManager.UIPanels.kMainMenu, UIPanelManager.UIPanels.kSettings);
+        ui.ChangeState(transition);
+        Assert.Equal(1f, overlay.color.a);
+        Assert.NotNull(Host.Find("UI/Settings"));
+    }
+
+    [Fact]
+    public void PartsNoSceneReachesAnswerPlainInput()
+    {
+        // A track asked about before the audio source has a clip is not playing.
+        AudioController audio = new GameObject("Audio").AddComponent<AudioController>();
+        Wait(0.1f);
+        Assert.False(audio.IsPlayingTrack(Resources.Load<AudioClip>("Audio/music")));
+
+        // A timer whose destination has passed fires its expiry once.
+        GameObject timerObject = new GameObject("Timer");
+        timerObject.SetActive(false);
+        TimerPanel timer = timerObject.AddComponent<TimerPanel>();
+        timer.Components = new TimerPanel.ComponentGroups { Label = new GameObject("Label").AddComponent<Text>(), NotReady = new GameObject("Not Ready").AddComponent<Image>() };
+        timer.DestinationTime = DateTime.Now.AddSeconds(-3);
+        int expired = 0;
+        timer.WhenTimerExpiredAction = () => expired++;
+        timerObject.SetActive(true);
+        Wait(3f);
+        Assert.Equal(1, expired);
+
+        // A prefab-only panel loads its object.
+        UIPanelManager manager = new GameObject("Panels").AddComponent<UIPanelManager>();
+        UIPanel panel = new UIPanel(UIPanelManager.UIPanels.kLoading, manager);
+        typeof(UIPanel).GetField("prefabPaths", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(panel, new List<string> { "Prefabs/UI/Panels/Loading" });
+        typeof(UIPanel).GetField("panelObjects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(panel, new GameObject[0]);
+        Assert.NotNull(panel.GetPanelObject(0, manager));
+
+        // A message behaviour whose asset is missing is asked for twice.
+        GameObject messagesObject = new GameObject("Messages");
+        messagesObject.SetActive(false);
+        MessageManager messages = messagesObject.AddComponent<MessageManager>();
+        typeof(MessageManager).GetField("messageBehaviourPaths", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(messages, JsonUtility.FromJson<UIMessageBehaviourPathDictionary>("{\"_Keys\": [1], \"_Values\": [\"Data/Messages/None\"]}"));
+        messagesObject.SetActive(true);
+        Assert.Null(MessageManager.GetBehaviour(Constants.UIMessageBehaviours.kGameInfo));
+        Assert.Null(MessageManager.GetBehaviour(Constants.UIMessageBehaviours.kGameInfo));
+    }
 }

@@ -32,8 +32,8 @@ namespace States
 
             var panelManager = owner.GetComponent<UIPanelManager>();
 
-            // The end panel is switched off before the fade starts.
-            panelManager.SetPanelActive(endPanel, false);
+            // The end panel is switched on before the fade starts.
+            panelManager.SetPanelActive(endPanel, true);
 
             time = 0f;
 
@@ -47,7 +47,7 @@ namespace States
                 image.enabled = true;
                 // Start fully opaque so the fade-in begins from the black left by the out
                 // transition.
-                UpdateColour(1f);
+                UpdateColour(0f);
             }
         }
 

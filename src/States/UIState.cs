@@ -61,7 +61,7 @@ namespace States
 
             UpdateColour(time / duration);
 
-            if (time >= duration)
+            if (time >= duration && touchBlocker != null)
             {
                 // Turning the blocker off once the fade ends lets touches reach the panel again.
                 touchBlocker.enabled = false;
