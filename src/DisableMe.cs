@@ -153,11 +153,12 @@ public class DisableMe : MonoBehaviour
 			m_canvases = GetComponentsInChildren<Canvas>();
 		}
 
-		// Forces a first evaluation so the state is correct before any transform change is seen.
+		// Forces a first evaluation so the state is correct before any transform change is seen;
+		// an item that starts on screen keeps its components as they are.
 		UpdateComponentState(BuildItemRect(true),
 		                     true,
 		                     true,
-		                     true);
+		                     false);
 	}
 
 	void Update()
@@ -281,18 +282,18 @@ public class DisableMe : MonoBehaviour
 			{
 				if (!m_pausedChildComponents || (force && refreshDisabled))
 				{
-					// Passing m_pausedChildComponents flips the state. When a forced refresh finds
-					// the item already paused, this re-enables it even though it is off screen.
-					SetComponentsActive(m_pausedChildComponents);
+					// Off screen the components are paused, also when a forced refresh finds
+					// them paused already.
+					SetComponentsActive(false);
 				}
 			}
 			else
 			{
 				if (m_pausedChildComponents || (force && refreshEnabled))
 				{
-					// Passing the paused flag flips the state here too. A forced refresh of an
-					// item that is not paused disables it even though it is on screen.
-					SetComponentsActive(m_pausedChildComponents);
+					// On screen the components run, also when a forced refresh finds them
+					// running already.
+					SetComponentsActive(true);
 				}
 			}
 		}
@@ -308,10 +309,10 @@ public class DisableMe : MonoBehaviour
 		
 		if (!set)
 		{
-			if (m_inactiveComponents != null)
+			if (m_inactiveComponents != null && !m_pausedChildComponents)
 			{
-				// The list is rebuilt on every disable pass so it holds only the components that
-				// were off before this pass.
+				// The list is rebuilt when the item pauses so it holds only the components that
+				// were off before; a pass on a paused item keeps it.
 				m_inactiveComponents.Clear();
 			}
 
@@ -398,7 +399,7 @@ public class DisableMe : MonoBehaviour
 			// leaves them off.
 			if (!component.enabled)
 			{
-				if (m_inactiveComponents != null)
+				if (m_inactiveComponents != null && !m_pausedChildComponents)
 				{
 					// Add the already disabled item to the list.
 					MonoComparer _alreadyInactiveOne = new MonoComparer(component);

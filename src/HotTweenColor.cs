@@ -62,6 +62,11 @@ public class HotTweenColor : Tweener
         completionActions.Add(action);
     }
 
+    public void ClearCompletionActions()
+    {
+        completionActions.Clear();
+    }
+
     /// <summary>
     /// Stops the fade where it is and drops the completion actions.
     /// </summary>

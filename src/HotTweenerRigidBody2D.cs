@@ -115,14 +115,16 @@ public class HotTweenerRigidBody2D : MonoBehaviour, IEventListener
         Vector3 tfmScaling = transform.localScale;
         transform.localScale = Vector3.one;
 
-        Vector3 localPos = transform.localPosition;
-        Rigidbody2D.MovePosition(TargetPosition);
+        // The transform itself is moved, since a body's MovePosition waits for the next physics
+        // step; the target is a world position, as the tweens give it to MovePosition.
+        Vector3 worldPos = transform.position;
+        transform.position = new Vector3(targetPosition.x, targetPosition.y, worldPos.z);
 
         transform.localScale = tfmScaling;
 
         Vector3 retV = transform.TransformPoint(pos);
 
-        Rigidbody2D.MovePosition(localPos);
+        transform.position = worldPos;
 
         return retV;
     }
@@ -355,10 +357,12 @@ public class HotTweenerRigidBody2D : MonoBehaviour, IEventListener
     }
 
     /// <summary>
-    /// Fires completions twice, once from each part, even if only one part was running.
+    /// Stops the running parts, then fires completions twice, once from each part, even if only
+    /// one part was running.
     /// </summary>
     public void SetToEnd()
     {
+        StopAllCoroutines();
         SetToEndTranslate();
         SetToEndScale();
         this.enabled = false;
@@ -423,7 +427,7 @@ public class HotTweenerRigidBody2D : MonoBehaviour, IEventListener
             StopCoroutine(movCR);
             // Swap positions
             Vector3 pos = OriginalPosition;
-            OriginalPosition = transform.localPosition;
+            OriginalPosition = Rigidbody2D.position;
             TargetPosition = pos;
 
             // New tween for translate is not null (is translating)

@@ -28,8 +28,8 @@ public class SetColliderToRectTransform : MonoBehaviour
 		Vector2 tempPos = col.transform.localPosition;
 		col.transform.localPosition = Vector2.zero;
 		Vector2 size = Vector2.zero;
-		size.x = rTrans.sizeDelta.y;
-		size.y = rTrans.sizeDelta.x;
+		size.x = rTrans.sizeDelta.x;
+		size.y = rTrans.sizeDelta.y;
 		col.size = size;
 		col.transform.localPosition = tempPos;
 	}

@@ -55,17 +55,17 @@ public class SetRectTransformToScreenSize : MonoBehaviour
 			ortho.x = Screen.width;
 			ortho.y = Screen.height;
 			// For example, 1920x1080 gives a ratio of about 1.778. With orthographicSize 5 the
-			// height is 10, so the landscape branch gives 10 by about 5.625.
+			// height is 10, so the landscape branch gives about 17.778 by 10.
 			float ratio = ortho.x / ortho.y;
 			Vector3 pos = Camera.main.transform.localPosition;
 			float camDist = pos.z;
 			float height = Camera.main.orthographicSize * 2.0f;
 
-			// grab the dimensions according to the SMALLER dimension
+			// The orthographic size is half the view's height on either orientation
 			if (ortho.x > ortho.y)
 			{
-				ortho.x = height;
-				ortho.y = height/ratio;
+				ortho.y = height;
+				ortho.x = height*ratio;
 			}
 			else
 			{

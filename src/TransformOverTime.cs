@@ -256,10 +256,10 @@ public abstract class TransformOverTime : MonoBehaviour, ITransformOverTime
 			isCoroutineRunning = false;
 			lastTransformApplied = Vector3.zero;
 			tween = null;
+			// The next start begins with a rising half. While tweening, tweenIn is the running
+			// half's direction, and Restart flips it before starting the next half.
+			tweenIn = true;
 		}
-		// tweenIn is set to the opposite of setTo. Restart flips tweenIn before starting the next
-		// half, so it carries the direction the following half-cycle will take.
-		tweenIn = !setTo;
 		isTweening = setTo;
 	}
 

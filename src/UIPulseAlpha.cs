@@ -120,6 +120,12 @@ public class UIPulseAlpha : MonoBehaviour {
     }
 
     public void BeginTween() {
+        if (!tweenIn) {
+            // A return leg left min and max swapped, so their configured order is restored first.
+            float oldMin = minAlpha;
+            minAlpha = maxAlpha;
+            maxAlpha = oldMin;
+        }
         Init();
         // The tween value scales deltaAlpha. With min 0.2 and max 1.0, a value of 0.5 gives alpha
         // 0.6.

@@ -114,19 +114,19 @@ public abstract class UITweenGraphic : MonoBehaviour
 		set
 		{
 
-			// This setter works on the scale chain, not the move chain.
+			// Turning the loop off clears every completion event on the last move tween.
 			if (moveLoop && !value)
 			{
-				if (lastAvailableScaleTween != null)
+				if (lastAvailableMoveTween != null)
 				{
-					lastAvailableScaleTween.ClearCompletionEvents();
+					lastAvailableMoveTween.ClearCompletionEvents();
 				}
 			}
 			else if (!moveLoop && value)
 			{
-				if (lastAvailableScaleTween != null && firstAvailableScaleTween != null)
+				if (lastAvailableMoveTween != null && firstAvailableMoveTween != null)
 				{
-					lastAvailableScaleTween.AddScaleCompletionAction(firstAvailableScaleTween.StartScale);
+					lastAvailableMoveTween.AddTranslateCompletionAction(firstAvailableMoveTween.StartMove);
 				}
 			}
 
@@ -142,19 +142,19 @@ public abstract class UITweenGraphic : MonoBehaviour
 		}
 		set
 		{
-			// This setter works on the scale chain, not the colour chain.
+			// Turning the loop off clears the completion actions of the last colour tween.
 			if (colorLoop && !value)
 			{
-				if (lastAvailableScaleTween != null)
+				if (lastAvailableColourTween != null)
 				{
-					lastAvailableScaleTween.ClearCompletionEvents();
+					lastAvailableColourTween.ClearCompletionActions();
 				}
 			}
 			else if (!colorLoop && value)
 			{
-				if (lastAvailableScaleTween != null && firstAvailableScaleTween != null)
+				if (lastAvailableColourTween != null && firstAvailableColourTween != null)
 				{
-					lastAvailableScaleTween.AddScaleCompletionAction(firstAvailableScaleTween.StartScale);
+					lastAvailableColourTween.AddCompletionAction(firstAvailableColourTween.StartColorFade);
 				}
 			}
 
@@ -170,19 +170,19 @@ public abstract class UITweenGraphic : MonoBehaviour
 		}
 		set
 		{
-			// This setter works on the scale chain, not the rotation chain.
+			// The rotation chain has a single callback slot, which the loop fills or empties.
 			if (rotationLoop && !value)
 			{
-				if (lastAvailableScaleTween != null)
+				if (lastAvailableRotationTween != null)
 				{
-					lastAvailableScaleTween.ClearCompletionEvents();
+					lastAvailableRotationTween.CallBackWhenFinished = null;
 				}
 			}
 			else if (!rotationLoop && value)
 			{
-               if (lastAvailableScaleTween != null && firstAvailableScaleTween != null)
+               if (lastAvailableRotationTween != null && firstAvailableRotationTween != null)
 				{
-					lastAvailableScaleTween.AddScaleCompletionAction(firstAvailableScaleTween.StartScale);
+					lastAvailableRotationTween.CallBackWhenFinished = firstAvailableRotationTween.StartTween;
 				}
 			}
 
@@ -229,7 +229,7 @@ public abstract class UITweenGraphic : MonoBehaviour
 		}
 		//Arrange in order to parent
 		RectTransform rt = GetComponent<RectTransform>();
-		transform.SetParent(transform);
+		transform.SetParent(transform.parent);
 		rt.anchoredPosition = Vector2.zero;
 		transform.localScale = Vector3.one;
 
@@ -813,9 +813,8 @@ public abstract class UITweenGraphic : MonoBehaviour
 				if (rotateHold != null)
 				{
 					rotateHold.EaseType = behaviour.easeTypeRotateHold;
-					// The hold starts from the previous phase's RotationToTravel. This is read
-					// before lastAvailableRotationTween is updated below.
-					rotateHold.StartRotation = lastAvailableRotationTween.RotationToTravel;
+					// The hold starts where rotate-in ends, or at the main rotation without one.
+					rotateHold.StartRotation = rotateIn != null ? rotateIn.RotationToTravel : behaviour.mainRotation + scaleRotationVariance;
 					rotateHold.RotationToTravel = rotateHold.StartRotation;
 
 					rotateHold.TimeToTarget = behaviour.rotateHoldDuration;
@@ -849,9 +848,9 @@ public abstract class UITweenGraphic : MonoBehaviour
 				if (rotateOut != null)
 				{
 					rotateOut.EaseType = behaviour.easeTypeRotateOut;
-					// If no earlier rotation phase ran, lastAvailableRotationTween may come from
-					// an earlier apply, or be null.
-					rotateOut.StartRotation = lastAvailableRotationTween.RotationToTravel;
+					// Rotate-out starts where the earlier phase ends, or at the main rotation
+					// without one.
+					rotateOut.StartRotation = rotateHold != null ? rotateHold.RotationToTravel : rotateIn != null ? rotateIn.RotationToTravel : behaviour.mainRotation + scaleRotationVariance;
 					rotateOut.RotationToTravel = behaviour.endRotation + scaleRotationVariance;
 					rotateOut.TimeToTarget = behaviour.rotateOutDuration;
 					rotateOut.ResetOnDisable = rotateOut.ResetOnEnable = true;

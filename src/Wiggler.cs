@@ -78,7 +78,7 @@ public class Wiggler : MonoBehaviour {
         // The next burst starts only while wiggle stays set and the component is active and
         // enabled.
         if (wiggle && gameObject.activeInHierarchy && enabled) { 
-            StartCoroutine(LoopRotation());
+            StartCoroutine("LoopRotation");
         }
     }
 
@@ -88,7 +88,7 @@ public class Wiggler : MonoBehaviour {
 
     public void StartWiggle() {
         shouldWiggle = true;
-        if (gameObject.activeInHierarchy && enabled) {
+        if (!wiggle && gameObject.activeInHierarchy && enabled) {
             wiggle = true;  
             StartCoroutine("LoopRotation");
         }
@@ -114,7 +114,7 @@ public class Wiggler : MonoBehaviour {
         shouldWiggle = false;
         transform.rotation = Quaternion.identity;
         if (enabled) {
-            StopCoroutine(LoopRotation());
+            StopCoroutine("LoopRotation");
             wiggle = false;
         }
     }
