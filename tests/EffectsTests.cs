@@ -107,13 +107,14 @@ public class EffectsTests : SceneTest
         var item = new GameObject("Item", typeof(RectTransform));
         ((RectTransform)item.transform).sizeDelta = new Vector2(100f, 100f);
         Image image = new GameObject("Image", typeof(RectTransform)).AddComponent<Image>();
+        Image hidden = new GameObject("Hidden", typeof(RectTransform)).AddComponent<Image>();
         image.transform.SetParent(item.transform);
+        hidden.transform.SetParent(item.transform);
+        hidden.enabled = false;
         DisableMe disableMe = item.AddComponent<DisableMe>();
         Wait(0.1f);
-
-        disableMe.Refresh();
-        Wait(0.1f);
         Assert.True(image.enabled);
+        Assert.False(hidden.enabled);
 
         item.transform.position = new Vector3(5000f, 0f, 0f);
         Wait(0.1f);
@@ -123,6 +124,10 @@ public class EffectsTests : SceneTest
         Assert.False(image.enabled);
 
         item.transform.position = Vector3.zero;
+        Wait(0.1f);
+        Assert.True(image.enabled);
+        Assert.False(hidden.enabled);
+        disableMe.Refresh();
         Wait(0.1f);
         Assert.True(image.enabled);
     }
