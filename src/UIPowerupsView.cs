@@ -46,7 +46,8 @@ public class UIPowerupsView : MonoBehaviour
 
     void OnDisable()
     {
-        CancelInvoke();
+        // Only the Setup retry, which OnEnable starts again; a pending refill handler still runs.
+        CancelInvoke("Setup");
     }
 
     /// <summary>

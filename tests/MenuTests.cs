@@ -421,15 +421,22 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void ThePowerUpRefilledByAnAdIsReadyEvenWhenItsTimerRunsOutDuringTheWait()
+    public void ThePowerUpRefilledByAnAdIsReadyEvenWhenItsTimerRunsOutOrThePanelIsLeftDuringTheWait()
     {
         LoadOnline();
         Storage.Save(Constants.StorageKeys.kJokerballPowerupTimestamp, SecureTimestamp.Create(ServerClock.GetInstance().Now, 2.0 / 60));
+        Storage.Save(Constants.StorageKeys.kRollbackPowerupTimestamp, SecureTimestamp.Create(ServerClock.GetInstance().Now, 10.0));
         Do("tap UI/Main Menu/Buttons/Power-ups", "wait 0.5", "tap UI/Power-ups/Jokerball/Timer/Refill", "wait 3");
 
         Assert.Null(Host.Find("UI/Loading"));
         Assert.False(AudioListener.pause);
         Assert.False(Storage.Exist(Constants.StorageKeys.kJokerballPowerupTimestamp));
+
+        ForgetTheLastVideo();
+        Do("tap UI/Power-ups/Rollback/Timer/Refill", "wait 0.5", "back", "wait 3");
+        Assert.Null(Host.Find("UI/Loading"));
+        Assert.False(AudioListener.pause);
+        Assert.False(Storage.Exist(Constants.StorageKeys.kRollbackPowerupTimestamp));
     }
 
     [Fact]
