@@ -165,10 +165,7 @@ public class BootTests : SceneTest
     [Fact]
     public void AnUpdateForANewerBinaryPromptsAndSkipGoesToMain()
     {
-        Directory.CreateDirectory(Path.Combine(folder, "Android"));
-        File.WriteAllText(Path.Combine(folder, "Android", "updateinfo_essential_v2.txt"),
-            File.ReadAllText(Path.Combine(Contents, "Android", "updateinfo_essential_v2.txt")).Replace("\"1.0.0\"", "\"1.1.0\""));
-        StartServer(folder);
+        StartServerWithUpdateInfo("\"1.0.0\"", "\"1.1.0\"");
         Storage.Save("LanguageSelected", true);
         SceneManager.Build(SceneTable.LogoScene);
         Assert.True(Reach("Update", 5f));
