@@ -39,7 +39,7 @@ public class Messenger
   /// <summary>
   /// Drops every listener of every event at once.
   /// </summary>
-  public static void ClearEventMessenger2()
+  public static void ClearEventMessenger()
   {
     eventMessenger.Clear();
   }

@@ -18,7 +18,7 @@ public abstract class EngineTest : IDisposable
     {
         Application.SetPersistentDataPath(dataPath);
         PlayerLoop.Reset();
-        Messenger.ClearEventMessenger2();
+        Messenger.ClearEventMessenger();
         // A new run of the app has shown no advert yet; the wrapper keeps that in statics.
         ForgetTheLastVideo();
         typeof(AdvertisementWrapper).GetProperty("InterstitialCount").SetValue(null, 0);

@@ -96,7 +96,7 @@ public class MenuTests : SceneTest
     static void Relaunch()
     {
         Restart();
-        Messenger.ClearEventMessenger2();
+        Messenger.ClearEventMessenger();
     }
 
     [Fact]
