@@ -9,8 +9,7 @@ public class AttachablePool :  Pool<Attachable>{
 
 	public override IPoolable<Attachable> GetItem(Transform parent, Vector2 localPosition, Vector3 localScale)
 	{
-		IPoolable<Attachable> _poolable = base.GetItem(parent, localPosition, localScale);
-		return _poolable;
+		return base.GetItem(parent, localPosition, localScale);
 	}
 	
 	public override void ReturnItem(Attachable pooledItem)

@@ -9,8 +9,7 @@ public class CorePool :  Pool<AttachCore>{
 	
 	public override IPoolable<AttachCore> GetItem(Transform parent, Vector2 localPosition, Vector3 localScale)
 	{
-		IPoolable<AttachCore> _poolable = base.GetItem(parent, localPosition, localScale);
-		return _poolable;
+		return base.GetItem(parent, localPosition, localScale);
 	}
 	
 	public override void ReturnItem(AttachCore pooledItem)

@@ -9,8 +9,7 @@ public class SpritePool : Pool<SpriteRenderer>{
 
 	public override IPoolable<SpriteRenderer> GetItem(Transform parent, Vector2 localPosition, Vector3 localScale)
 	{
-		IPoolable<SpriteRenderer> _poolable = base.GetItem(parent, localPosition, localScale);
-		return _poolable;
+		return base.GetItem(parent, localPosition, localScale);
 	}
 
 	protected override bool PushNewItem()
