@@ -327,8 +327,7 @@ public abstract class AttachCore : MonoBehaviour, IPoolable<AttachCore>, IEventL
   {
     this.attachmentCount += countToAdd;
 
-    List<Attachable> created = this.CreateAttachments();
-    return created;
+    return this.CreateAttachments();
   }
   /// <summary>
   /// Rebuilds the list from the child components and then tops it up to attachmentCount. Returns

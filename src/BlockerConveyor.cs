@@ -491,9 +491,7 @@ public class BlockerConveyor : AttachCore
 
     public override List<Attachable> CreateAttachments ()
     {
-        List<Attachable> attachPage  = base.CreateAttachments();
-
-        return attachPage;
+        return base.CreateAttachments();
     }
 
     public void SetPaused(bool pause)

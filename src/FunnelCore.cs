@@ -129,8 +129,7 @@ public class FunnelCore : AttachCore
 	}
 	public override List<Attachable> CreateAttachments()
 	{
-		List<Attachable> attachments = base.CreateAttachments();
-		return attachments;
+		return base.CreateAttachments();
 	}
 	private void UpdateAttachmentPhysics()
 	{
