@@ -180,7 +180,6 @@ public class BlockerConveyor : AttachCore
 
             attachment.SetCaps (capsOn);
 
-            Vector3 forwardAxis = Vector3.forward;
             physics.transform.position = attachment.transform.position;
             physics.transform.localRotation = Quaternion.identity;
             // Kinematic with rotation frozen so the bodies follow the moving pages instead of

@@ -146,7 +146,6 @@ public class BlockerCore : AttachCore
             }
 
             BlockerCorePhysics.MainPhysicsNode.transform.localPosition = -Vector3.zero;
-            Vector3 forwardAxis = Vector3.forward;
             BlockerCorePhysics.MainPhysicsNode.transform.localRotation = Quaternion.identity;
                 
             physics.name = String.Format("Blocker Physics {0}", i.ToString());
@@ -155,7 +154,6 @@ public class BlockerCore : AttachCore
             attachment.SetCaps (capsOn);
 
             
-            forwardAxis = Vector3.forward;
             physics.transform.localPosition = Vector3.zero;
             physics.transform.localRotation = Quaternion.identity;
             // Colliders are sized by the blocker's angle span at OuterRadius around the core.
