@@ -51,8 +51,7 @@ public class BallHistory {
         // Assumes that enum values 0 up to kCOUNT - 1 are the event types. Calling Init twice
         // without Clear throws on duplicate keys.
         for (int i = 0; i < ((byte)Constants.BallRecordEvents.kCOUNT); i++) {
-            var status = new KeyValuePair<Constants.BallRecordEvents, int>((Constants.BallRecordEvents)i, 0);
-            ballRecord.Add(status.Key, status.Value);
+            ballRecord.Add((Constants.BallRecordEvents)i, 0);
         }
     }
 

@@ -289,8 +289,7 @@ public class BallLauncher
 			{
 				return Helper.GetFirstMember<Ball>(inActiveballs);
 			}
-			Ball ball = GetComponentInChildren<Ball>(true);
-			return ball;
+			return GetComponentInChildren<Ball>(true);
 		}
 	}
 

@@ -244,8 +244,7 @@ public class BallQueue
 
 	public int GetBall()
 	{
-		int ballType = Dequeue();
-		return ballType;
+		return Dequeue();
     }
 
 	public Vector2 GetQueueTopPosition()
@@ -256,8 +255,7 @@ public class BallQueue
 
 	public Vector2 GetQueueTopScale()
 	{
-		Vector2 scale = queueBallScale;
-		return scale;
+		return queueBallScale;
 	}
 
 	public void SwitchColours()
