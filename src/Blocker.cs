@@ -45,8 +45,7 @@ public class Blocker : Attachable, MementoPattern.IOriginator, IEventListener
 
   public MementoPattern.Memento RecordMemento()
   {
-    BlockerMemento memento = new BlockerMemento(this.CurrentSuccessCount);
-    return memento;
+    return new BlockerMemento(this.CurrentSuccessCount);
   }
 
   /// <summary>

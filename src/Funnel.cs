@@ -239,8 +239,7 @@ public class Funnel : Attachable, MementoPattern.IOriginator
 
     public Memento RecordMemento()
     {
-        FunnelMemento mem = new FunnelMemento(CurrentSuccessCount,addedBallCount);
-        return mem;
+        return new FunnelMemento(CurrentSuccessCount,addedBallCount);
     }
 
 
