@@ -91,8 +91,7 @@ public class DemoController : MonoBehaviour {
         //Parse data and convert into macro data
         MacroDataContainer macroJsonContainer = JsonUtility.FromJson<MacroDataContainer>(fileData);
 
-        var macroData = macroJsonContainer.MacroData;
-        CurrentMacroSequences = macroData;
+        CurrentMacroSequences = macroJsonContainer.MacroData;
     }
 
     public void ShowDemo() {

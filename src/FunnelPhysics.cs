@@ -104,10 +104,9 @@ public class FunnelPhysics : AttachmentPhysics
 
         collPoints.Add(pos3);
 
-        PolygonCollider2D eCollider = entrance;
-        eCollider.isTrigger = true;
-        eCollider.points = collPoints.ToArray();
-        eCollider.offset = Vector2.zero;
+        entrance.isTrigger = true;
+        entrance.points = collPoints.ToArray();
+        entrance.offset = Vector2.zero;
     }
 
     /// <summary>

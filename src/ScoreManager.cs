@@ -615,13 +615,11 @@ public class ScoreManager : MonoBehaviour, MementoPattern.IOriginator, IEventLis
 
     public void UpdateTotalStars ( int amount )
     {
-        int total = amount;
-
         for ( int i = 0; i < starPanels.Length; ++i )
         {
             StarPanel sp = starPanels [ i ];
 
-            sp.SetTotalStarCount ( total );
+            sp.SetTotalStarCount ( amount );
         }
     }
 
@@ -695,9 +693,7 @@ public class ScoreManager : MonoBehaviour, MementoPattern.IOriginator, IEventLis
     static string CreateStarSaveString ( string key )
     {
         // Produces keys such as "Star.abc" for the key "abc".
-        string slot = string.Format ( "{0}{1}{2}", "Star", ".", key );
-
-        return slot;
+        return string.Format ( "{0}{1}{2}", "Star", ".", key );
     }
 
     void OnLevelSelect ( EventData data )
