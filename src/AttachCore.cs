@@ -420,7 +420,7 @@ public abstract class AttachCore : MonoBehaviour, IPoolable<AttachCore>, IEventL
 
     if (myPool == null)
     {
-      DestroyImmediate(attachment.gameObject as GameObject);
+      DestroyImmediate(attachment.gameObject);
     }
     else
     {

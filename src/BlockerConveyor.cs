@@ -423,7 +423,7 @@ public class BlockerConveyor : AttachCore
 
 	            for (Int32 j = 0; j < count; j++)
 	            {
-	                GameObject instantiateObject = (GameObject)GameObject.Instantiate(attachments[j].gameObject);
+	                GameObject instantiateObject = GameObject.Instantiate(attachments[j].gameObject);
 	                instantiateObject.transform.SetParent(pageTweener.transform, false);
 
 					Blocker blocker = instantiateObject.GetComponent<Blocker>();
@@ -442,12 +442,12 @@ public class BlockerConveyor : AttachCore
 				{
 					// With a pool, copies are taken from it instead of instantiated, placed at the
 					// same local position as their source blocker.
-					Blocker blocker = (Blocker)myPool.GetItem (pageTweener.transform, (Vector2)((Blocker)attachments [j]).transform.localPosition, Vector3.one);
+					Blocker blocker = (Blocker)myPool.GetItem (pageTweener.transform, attachments [j].transform.localPosition, Vector3.one);
 
 					// take care to clone from main set, ahead of 2nd
 					blocker.CloneFrom ((Blocker)attachments [j], attachments.Count );
 
-					blocker.transform.localPosition = ((Blocker)attachments [j]).transform.localPosition;
+					blocker.transform.localPosition = attachments [j].transform.localPosition;
 
 					attachments.Add (blocker);
 				}
@@ -465,8 +465,8 @@ public class BlockerConveyor : AttachCore
         if (Screen.height == 0 || Screen.width == 0)
             return null;
 
-        Single height = (Single)Screen.height;
-        Single width = (Single)Screen.width;
+        Single height = Screen.height;
+        Single width = Screen.width;
 
         // Scales the requested count by how the screen aspect compares with 1.7778; countToAdd
         // cancels out, so the result is round(countToAdd * 1.7778 / ratio). Example: 1920x1080

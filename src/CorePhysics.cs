@@ -18,7 +18,7 @@ public abstract class CorePhysics : MonoBehaviour {
 		get
 		{
 			if (leadingTransform == null)
-				leadingTransform = ((RotateOverTime) core.GetComponentInChildren<RotateOverTime>()).transform;
+				leadingTransform = core.GetComponentInChildren<RotateOverTime>().transform;
 			return leadingTransform;
 		}
 	}
@@ -167,7 +167,7 @@ public abstract class CorePhysics : MonoBehaviour {
 			}
 			else
 			{
-				RotateOverTime rot = ((RotateOverTime)LeadingTransform.GetComponent<RotateOverTime>());
+				RotateOverTime rot = LeadingTransform.GetComponent<RotateOverTime>();
 				// r collects each frame's z rotation from the leading RotateOverTime, so the body
 				// follows it as an absolute angle.
 				r += rot.LastTransformApplied.z;

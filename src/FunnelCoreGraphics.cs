@@ -195,15 +195,15 @@ public class FunnelCoreGraphics : MonoBehaviour
 			// so lines are drawn only between funnels.
 			for(int j=1;j<bound;++j)
 			{
-				float deltaAngle = (((float)j*deltaSegment) * Mathf.Rad2Deg);
-				Vector2 point = (Vector2)(Quaternion.AngleAxis(deltaAngle, Vector3.forward)* (Vector3)start);
+				float deltaAngle = j*deltaSegment * Mathf.Rad2Deg;
+				Vector2 point = Quaternion.AngleAxis(deltaAngle, Vector3.forward)* start;
 
 				{
 					// Each spoke goes out from the centre and back, with the centre width at the
 					// middle and the rim width at the tip.
 					allLines.Add(Vector3.zero);
 					lineWidths.Add(circleDef.WheelSegmentLineWidthCentrePixels);
-					allLines.Add( (Vector3)point);
+					allLines.Add(point);
 					lineWidths.Add(circleDef.WheelSegmentLineWidthRimPixels);
 				}
 

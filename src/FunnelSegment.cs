@@ -206,7 +206,7 @@ public class FunnelSegment
 
         CircleData circleDef = new CircleData();
         circleDef.circleType = WheelElements.kFunnelSegment;
-        circleDef.name = string.Format("Core {0} Funnel {1} {2} {3}", funnel.Core.Index, funnel.Index.ToString(), circleDef.circleType, index.ToString().ToString ());
+        circleDef.name = string.Format("Core {0} Funnel {1} {2} {3}", funnel.Core.Index, funnel.Index.ToString(), circleDef.circleType, index.ToString());
         circleDef.parent = funnel.FunnelPhysics.transform;
 
         Color potionColour = PotionaryGame.GetColourForType(funnel.ColourType);
