@@ -120,7 +120,7 @@ public class FunnelCoreGraphics : MonoBehaviour
 	void CreateCirclesCollections()
 	{
 		// Builds groups for element values 0 to 9; a group that already exists is kept.
-		for(int i=0; i<10; ++i)
+		for(int i=0; i<Helper.ToInt(WheelElements.kCOUNT); ++i)
 		{
 			CreateCircleCollection((WheelElements)i);
 		}
@@ -299,7 +299,7 @@ public class FunnelCoreGraphics : MonoBehaviour
 	public void UpdateCircleCollections()
 	{
 		if(!reBuild) {return;}
-		for(int i=0; i<10; ++i)
+		for(int i=0; i<Helper.ToInt(WheelElements.kCOUNT); ++i)
 		{
 			UpdateCircleCollection((WheelElements)i);
 		}
