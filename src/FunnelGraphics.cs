@@ -588,14 +588,14 @@ public class FunnelGraphics : AttachmentGraphics
 		    {
 		        // Coloured rings keep full brightness and step saturation from 0.4 upwards. For
 		        // example, with 4 targets the saturations are 0.4, 0.55, 0.7 and 0.85.
-		        float brightnessStart = 0.4F;
-		        float brightnessEnd = 1F;
-		        float brightnessDiff = brightnessEnd - brightnessStart;
-		        float brightnessOneIncrement = brightnessDiff / this.Funnel.TotalTarget;
+		        float satStart = 0.4F;
+		        float satEnd = 1F;
+		        float saturationDiff = satEnd - satStart;
+		        float satOneIncrement = saturationDiff / this.Funnel.TotalTarget;
 
 		        FunnelSegment segment = new FunnelSegment(i);
               
-		        segment.HsvSaturationFactorDown = brightnessStart + brightnessOneIncrement * i;
+		        segment.HsvSaturationFactorDown = satStart + satOneIncrement * i;
 		        segment.HsvValueFactorDown = 1F;
 
                 float distance = this.Funnel.FunnelCore.InnerRadius + widthPer * i;
