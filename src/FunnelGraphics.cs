@@ -458,21 +458,21 @@ public class FunnelGraphics : AttachmentGraphics
         if (vObj == null)
             vObj = new Circle();
 
-        CircleData lidData = new CircleData();
-        lidData.lineWidthWorld = funnelDef.widthWorld;
-        lidData.radius = funnelDef.radius;
-        lidData.circleType = funnelDef.wheelPart;
-        lidData.name = string.Format("Core {0} {1} {2} {3}", this.Funnel.Core.Index.ToString(), lidData.circleType.ToString(), this.Funnel.Index.ToString (), funnelPartType.ToString ());
-        lidData.parent = this.Funnel.FunnelPhysics.transform;
+        CircleData partData = new CircleData();
+        partData.lineWidthWorld = funnelDef.widthWorld;
+        partData.radius = funnelDef.radius;
+        partData.circleType = funnelDef.wheelPart;
+        partData.name = string.Format("Core {0} {1} {2} {3}", this.Funnel.Core.Index.ToString(), partData.circleType.ToString(), this.Funnel.Index.ToString (), funnelPartType.ToString ());
+        partData.parent = this.Funnel.FunnelPhysics.transform;
 		
-        Color lidColor = PotionaryGame.GetColourForType(this.Funnel.ColourType);
-        lidColor.a = funnelDef.alpha;
-        lidData.solidColour = lidColor;
-        lidData.useSolidColour = true;
-        lidData.segments = funnelDef.segments;
-        lidData.alpha = funnelDef.alpha;
+        Color partColor = PotionaryGame.GetColourForType(this.Funnel.ColourType);
+        partColor.a = funnelDef.alpha;
+        partData.solidColour = partColor;
+        partData.useSolidColour = true;
+        partData.segments = funnelDef.segments;
+        partData.alpha = funnelDef.alpha;
         
-        lidData.joinsType = Joins.Weld;
+        partData.joinsType = Joins.Weld;
 		
         List<Edge> cutOutInformation = new List<Edge>();
         
@@ -485,11 +485,11 @@ public class FunnelGraphics : AttachmentGraphics
 
         // Init must run before the cut-out is added, and Refresh after it, so the gap is applied
         // to the generated points.
-        vObj.Init(lidData);
+        vObj.Init(partData);
 		
 		vObj.AddCutOutInformation(cutOutInformation);
 		
-        vObj.Refresh(lidData);
+        vObj.Refresh(partData);
     }
 	
 	private void BuildFunnelWalls()
