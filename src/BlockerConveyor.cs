@@ -123,9 +123,9 @@ public class BlockerConveyor : AttachCore
             return;
         }
 
-        AttachmentPhysicsPool blocker = blockerPool.GetComponent<AttachmentPhysicsPool>();
+        AttachmentPhysicsPool pool = blockerPool.GetComponent<AttachmentPhysicsPool>();
 
-        SetAttachmentPhysicsPool (blocker);
+        SetAttachmentPhysicsPool (pool);
 
         UpdateAttachmentPhysics();
     }

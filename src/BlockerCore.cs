@@ -93,9 +93,9 @@ public class BlockerCore : AttachCore
             return;
         }
 
-        AttachmentPhysicsPool blocker = blockerPool.GetComponent<AttachmentPhysicsPool>();
+        AttachmentPhysicsPool pool = blockerPool.GetComponent<AttachmentPhysicsPool>();
 
-        SetAttachmentPhysicsPool (blocker);
+        SetAttachmentPhysicsPool (pool);
 
         UpdateAttachmentPhysics();
     }
