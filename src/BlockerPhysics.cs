@@ -138,7 +138,6 @@ public class BlockerPhysics : AttachmentPhysics
 
         List<Vector2> points = new List<Vector2>();
 
-        float olSize          = halfWeapPoint.magnitude;
         // Opening converted to radians and then divided by pi, so a 180 degree opening gives 1.
         float opening         = AngleOpening * Mathf.Deg2Rad;
         float angle           = opening / Mathf.PI;
