@@ -1,7 +1,5 @@
 using System;
 
-using System.Runtime.InteropServices;
-
 using UnityEngine;
 
 
@@ -23,8 +21,7 @@ public class MessageManager : MonoBehaviour
     public void DisplayMessage(Constants.UIMessages textMessage, 
                                Constants.UIMessageBehaviours behaviourType,
                                
-                               [Optional, DefaultParameterValue(MessageQueue.UIMessageSizes.kNormal)] 
-                               MessageQueue.UIMessageSizes size,
+                               MessageQueue.UIMessageSizes size = MessageQueue.UIMessageSizes.kNormal,
 
                                string extra = null, 
                                int colourType = -2)
@@ -52,8 +49,7 @@ public class MessageManager : MonoBehaviour
     public void DisplayMessage2(string textMessage,
                                 Constants.UIMessageBehaviours behaviourType,
 
-                                [Optional, DefaultParameterValue(MessageQueue.UIMessageSizes.kNormal)]
-                                MessageQueue.UIMessageSizes size,
+                                MessageQueue.UIMessageSizes size = MessageQueue.UIMessageSizes.kNormal,
 
                                 int colourType = -2)
     {
@@ -66,11 +62,9 @@ public class MessageManager : MonoBehaviour
     public static void DisplayMessage(string textMessage,
                                      Constants.UIMessageBehaviours behaviourType,
 
-                                     [Optional, DefaultParameterValue(null)]
-                                     MessageQueue dedicatedQueue,
+                                     MessageQueue dedicatedQueue = null,
 
-                                     [Optional, DefaultParameterValue(MessageQueue.UIMessageSizes.kNormal)] 
-                                     MessageQueue.UIMessageSizes size,
+                                     MessageQueue.UIMessageSizes size = MessageQueue.UIMessageSizes.kNormal,
        
                                      int colourType = -2)
     {
