@@ -18,7 +18,7 @@ public class UIText : UITweenGraphic, IPoolable<UIText>
 	[SerializeField]
 	protected string actualText = string.Empty;
 	
-	private float initialWidth;
+	private float initialHeight;
 
 	[SerializeField]
 	protected string spaceBetweenTexts = string.Empty;
@@ -45,7 +45,7 @@ public class UIText : UITweenGraphic, IPoolable<UIText>
 		base.Start();
 
 		// Holds the box's starting height; each extra line of text adds this much.
-		initialWidth = Textbox.rectTransform.rect.size.y;
+		initialHeight = Textbox.rectTransform.rect.size.y;
 
 		if (actualText != null && actualText.Length > 0)
 		{
@@ -124,6 +124,6 @@ public class UIText : UITweenGraphic, IPoolable<UIText>
 	/// </summary>
 	public void ExpandByLineCount(int count)
 	{
-		Textbox.rectTransform.sizeDelta = new Vector2(Textbox.rectTransform.sizeDelta.x,Textbox.rectTransform.sizeDelta.y + (count * initialWidth));
+		Textbox.rectTransform.sizeDelta = new Vector2(Textbox.rectTransform.sizeDelta.x,Textbox.rectTransform.sizeDelta.y + (count * initialHeight));
 	}
 }
