@@ -415,8 +415,8 @@ public class UIDailyPrize : MonoBehaviour
 			int valueInDictionary = 0;
 			weightsDictionary.TryGetValue (segIndex, out valueInDictionary);
 
-			float degreesPerSeg = 1.0f / segments.Count;
-			float angleAdd = degreesPerSeg * 360 * Mathf.Deg2Rad;
+			float turnsPerSegment = 1.0f / segments.Count;
+			float angleAdd = turnsPerSegment * 360 * Mathf.Deg2Rad;
 
 			// Rounds down to whole turns so the landing angle depends only on the chosen segment
 			// and jitter.
@@ -445,9 +445,9 @@ public class UIDailyPrize : MonoBehaviour
 			return -1;
 		}
 
-		// This is radians per segment, despite the name: 2π divided by the number of segments.
-		float degreesPerSegment = 1.0f / segments.Count * 2 * Mathf.PI;
-		float fIndex = (angleRads /= degreesPerSegment);
+		// Radians per segment: 2π divided by the number of segments.
+		float radiansPerSegment = 1.0f / segments.Count * 2 * Mathf.PI;
+		float fIndex = (angleRads /= radiansPerSegment);
 		int index = Mathf.FloorToInt(fIndex);
 		index %= segments.Count;
 		
@@ -464,13 +464,13 @@ public class UIDailyPrize : MonoBehaviour
 		prizeWheelRotate.transform.localRotation.ToAngleAxis(out angle, out axis);
 		// Adding 360 keeps the angle positive when the axis points backwards; an infinite result
 		// is treated as 0.
-		float angleRadians = (360 + (angle * axis.z));
-		if (HelperMethods.IsInf(angleRadians))
+		float angleDegrees = (360 + (angle * axis.z));
+		if (HelperMethods.IsInf(angleDegrees))
 		{
-			angleRadians = 0;
+			angleDegrees = 0;
 		}
 		
-		int prizeIndex = GetWheelSegmentIndex(angleRadians * Mathf.Deg2Rad);
+		int prizeIndex = GetWheelSegmentIndex(angleDegrees * Mathf.Deg2Rad);
 
 		AnalyticsWrapper.DailyPrizeAnalytics(prizeIndex);
 
