@@ -34,8 +34,7 @@ public class MessagePool : Pool<UIText>
 
 	public override IPoolable<UIText> GetItem(Transform parent, Vector2 localPosition, Vector3 localScale)
 	{
-		IPoolable<UIText> _poolable = base.GetItem(parent, localPosition, localScale);
-		return _poolable;
+		return base.GetItem(parent, localPosition, localScale);
 	}
 	
 	public override void ReturnItem(UIText pooledItem)
