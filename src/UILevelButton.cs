@@ -59,7 +59,7 @@ public class UILevelButton : UIButton
     void SetStarCount(int count)
     {
         if (stars != null)
-            stars.fillAmount = count / (float)3;
+            stars.fillAmount = count / 3f;
     }
 
 
@@ -79,11 +79,8 @@ public class UILevelButton : UIButton
             text.text = (asset.level.Index + 1).ToString();
         }
 
-        int s = lsd.Stars;
-        SetStarCount(s);
+        SetStarCount(lsd.Stars);
 
-        int score = lsd.Score;
-        
         myAsset = asset;
 	}
 
