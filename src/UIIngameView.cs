@@ -194,8 +194,7 @@ public class UIIngameView : MonoBehaviour, IEventListener
     void RegisterEventListenerWithTrigger(EventTrigger trigger, Action<PointerEventData> action)
     {
         EventTrigger.Entry entry = new EventTrigger.Entry();
-        EventTriggerType eventTriggerType = EventTriggerType.PointerDown;
-        entry.eventID = eventTriggerType;
+        entry.eventID = EventTriggerType.PointerDown;
         // The callback clears its own listeners and the trigger's list is emptied, so calling
         // RegisterLaunchAction again leaves exactly one PointerDown entry per button.
         entry.callback.RemoveAllListeners();
