@@ -26,7 +26,7 @@ public class UILocaleView : MonoBehaviour
             LocaleSelectedImages[i].enabled = (i == target) ? true : false;
         }
 
-        if (target != (int) LocalisedText.GetInstance().SelectedLanguageIndex)
+        if (target != LocalisedText.GetInstance().SelectedLanguageIndex)
         {
             ReloadLocale(target);
         }
