@@ -361,9 +361,7 @@ public class UIDailyPrize : MonoBehaviour
 		// spin.
 		probabilityCalculator = new ProbCalc2<int>(idxVals, weightsVals);
 
-		int idx = probabilityCalculator.GetNext();
-		
-		return idx;
+		return probabilityCalculator.GetNext();
 	}
 
 	public void SpinWheel()
