@@ -61,8 +61,6 @@ public class UIText : UITweenGraphic, IPoolable<UIText>
 	
 	public override void Reset(bool forceStop = false)
 	{
-		Rect oldRect = Textbox.rectTransform.rect;
-		Vector2 oldSize = Textbox.rectTransform.sizeDelta;
 		// The text is cleared before the base reset so a returned label shows nothing.
 		Textbox.text = string.Empty;
 		base.Reset(false);
