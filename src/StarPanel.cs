@@ -198,10 +198,9 @@ public class StarPanel : MonoBehaviour
             obj.transform.localScale = Vector3.one;
 
 
-            var oldPos = Vector3.zero;
             // Every star is placed at the local origin; spreading them out is left to whatever
             // layout sits on the parent.
-            obj.transform.localPosition = oldPos;
+            obj.transform.localPosition = Vector3.zero;
 
             stars.Add(obj.transform);
         }
