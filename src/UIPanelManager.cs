@@ -431,9 +431,8 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 	/// step.
 	/// </summary>
 	public static void PassiveRewardRequest<RewardType, DataType>(DataType data) where RewardType : Reward<DataType>, new() where DataType : struct {
-		DataType dataRequest = data;
 		RewardType reward = new RewardType();
-		reward.Set(dataRequest);
+		reward.Set(data);
 		reward.ActivateReward(null);
 	}
 	
