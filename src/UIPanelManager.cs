@@ -786,22 +786,22 @@ public class UIPanelManager : MonoBehaviour, IEventListener {
 
 		for (int i = 0; i < rCodes.Count; i++) {
 		  	switch(rCodes[i]) {
-			case global::PurchaseManager.PurchaseReturnCode.kMysteryPrizeWheelOnly:
+			case PurchaseManager.PurchaseReturnCode.kMysteryPrizeWheelOnly:
 			 	messageContent.AppendLine(local["MysteryPrizeWheelOnly"]);
 				break;
-			case global::PurchaseManager.PurchaseReturnCode.kNotEnoughLevelsCompleted:
+			case PurchaseManager.PurchaseReturnCode.kNotEnoughLevelsCompleted:
 			 	messageContent.AppendLine(local["NotEnoughLevelsCompleted"]);
 				break;
-			case global::PurchaseManager.PurchaseReturnCode.kNotEnoughOfAny:
+			case PurchaseManager.PurchaseReturnCode.kNotEnoughOfAny:
 			 	messageContent.AppendLine(local["Unspecified"]);
 				break;
-			case global::PurchaseManager.PurchaseReturnCode.kNotEnoughProgress:
+			case PurchaseManager.PurchaseReturnCode.kNotEnoughProgress:
 			 	messageContent.AppendLine(local["NotEnoughStars"]);
 				break;
-			case global::PurchaseManager.PurchaseReturnCode.kNotEnoughStars:
+			case PurchaseManager.PurchaseReturnCode.kNotEnoughStars:
 			 	messageContent.AppendLine(local["NotEnoughStars"]);
 				break;
-			case global::PurchaseManager.PurchaseReturnCode.kSuccess:
+			case PurchaseManager.PurchaseReturnCode.kSuccess:
 			 	messageContent.AppendLine(local["ProductUnlocked"]);
 				break;
 			}
