@@ -109,20 +109,20 @@ public class StarPanel : MonoBehaviour
         {
             if (stars[i] != null)
             {
-                var txt = stars[i].GetComponent<Image>();
+                var image = stars[i].GetComponent<Image>();
                 var c = starColour;
                 c.a = 1;
-                txt.color = c;
+                image.color = c;
             }
         }
         for (; i < stars.Count; i++)
         {
             if (stars[i] != null)
             {
-                var txt = stars[i].GetComponent<Image>();
+                var image = stars[i].GetComponent<Image>();
                 var c = starEmptyColour;
                 c.a = 0.5f;
-                txt.color = c;
+                image.color = c;
             }
         }
     }
@@ -156,10 +156,10 @@ public class StarPanel : MonoBehaviour
         {
             if (stars[i] != null)
             {
-                var txt = stars[i].GetComponent<Image>();
+                var image = stars[i].GetComponent<Image>();
                 var c = starColour;
                 c.a = 1;
-                txt.color = c;
+                image.color = c;
             }
         }
     }
@@ -172,10 +172,10 @@ public class StarPanel : MonoBehaviour
         {
             if (stars[i] != null)
             {
-                var txt = stars[i].GetComponent<Image>();
+                var image = stars[i].GetComponent<Image>();
                 var c = starEmptyColour;
                 c.a = 0.5f;
-                txt.color = c;
+                image.color = c;
             }
         }
     }
