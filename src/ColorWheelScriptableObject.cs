@@ -241,26 +241,25 @@ public class ColorWheelScriptableObject : ScriptableObject
 
 
     /// <summary>
-    /// The lid properties mirror the backdrop ones but look up kLid. The local name is reused from
-    /// the backdrop code.
+    /// The lid properties mirror the backdrop ones but look up kLid.
     /// </summary>
     public float LidWidthWorld
     {
         get
         {
-            FunnelPart backDropDefinition = null;
-            if (funnelParts.TryGetValue(FunnelElements.kLid, out backDropDefinition))
+            FunnelPart lidDefinition = null;
+            if (funnelParts.TryGetValue(FunnelElements.kLid, out lidDefinition))
             {
-                return backDropDefinition.widthWorld;
+                return lidDefinition.widthWorld;
             }
             return 0f;
         }
         set
         {
-            FunnelPart backDropDefinition = null;
-            if (funnelParts.TryGetValue(FunnelElements.kLid, out backDropDefinition))
+            FunnelPart lidDefinition = null;
+            if (funnelParts.TryGetValue(FunnelElements.kLid, out lidDefinition))
             {
-                backDropDefinition.widthWorld = value;
+                lidDefinition.widthWorld = value;
             }
         }
     }
@@ -274,19 +273,19 @@ public class ColorWheelScriptableObject : ScriptableObject
     {
         get
         {
-            FunnelPart backDropDefinition = null;
-            if (funnelParts.TryGetValue(FunnelElements.kLid, out backDropDefinition))
+            FunnelPart lidDefinition = null;
+            if (funnelParts.TryGetValue(FunnelElements.kLid, out lidDefinition))
             {
-                return backDropDefinition.radius;
+                return lidDefinition.radius;
             }
             return 0f;
         }
         set
         {
-            FunnelPart backDropDefinition = null;
-            if (funnelParts.TryGetValue(FunnelElements.kLid, out backDropDefinition))
+            FunnelPart lidDefinition = null;
+            if (funnelParts.TryGetValue(FunnelElements.kLid, out lidDefinition))
             {
-                backDropDefinition.radius = value;
+                lidDefinition.radius = value;
             }
         }
     }
@@ -295,19 +294,19 @@ public class ColorWheelScriptableObject : ScriptableObject
     {
         get
         {
-            FunnelPart backDropDefinition = null;
-            if (funnelParts.TryGetValue(FunnelElements.kLid, out backDropDefinition))
+            FunnelPart lidDefinition = null;
+            if (funnelParts.TryGetValue(FunnelElements.kLid, out lidDefinition))
             {
-                return backDropDefinition.sidePaddingDegrees;
+                return lidDefinition.sidePaddingDegrees;
             }
             return 0f;
         }
         set
         {
-            FunnelPart backDropDefinition = null;
-            if (funnelParts.TryGetValue(FunnelElements.kLid, out backDropDefinition))
+            FunnelPart lidDefinition = null;
+            if (funnelParts.TryGetValue(FunnelElements.kLid, out lidDefinition))
             {
-                backDropDefinition.sidePaddingDegrees = value;
+                lidDefinition.sidePaddingDegrees = value;
             }
         }
     }
@@ -316,19 +315,19 @@ public class ColorWheelScriptableObject : ScriptableObject
     {
         get
         {
-            FunnelPart backDropDefinition = null;
-            if (funnelParts.TryGetValue(FunnelElements.kLid, out backDropDefinition))
+            FunnelPart lidDefinition = null;
+            if (funnelParts.TryGetValue(FunnelElements.kLid, out lidDefinition))
             {
-                return backDropDefinition.alpha;
+                return lidDefinition.alpha;
             }
             return 0f;
         }
         set
         {
-            FunnelPart backDropDefinition = null;
-            if (funnelParts.TryGetValue(FunnelElements.kLid, out backDropDefinition))
+            FunnelPart lidDefinition = null;
+            if (funnelParts.TryGetValue(FunnelElements.kLid, out lidDefinition))
             {
-                backDropDefinition.alpha = value;
+                lidDefinition.alpha = value;
             }
         }
     }
