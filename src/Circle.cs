@@ -175,7 +175,7 @@ public class Circle : IVectrosityRenderable
     #region IVectrosityRenderable implementation
     public int GetRenderIndex()
     {
-        return (int)Helper.ToInt(CircleType);
+        return Helper.ToInt(CircleType);
     }
 
     public void Draw()

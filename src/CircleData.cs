@@ -197,7 +197,7 @@ public class CircleData : IEquatable<CircleData>
 		drawCircle = true;
 		reDraw = false;
 		// Goes through Color32, so the channels are limited to 8-bit steps; white stays white.
-		solidColour = (Color)HelperMethods.ToColor32 ( Color.white );
+		solidColour = HelperMethods.ToColor32 ( Color.white );
 		hsvSaturation = 1.0f;
 		hsvValue = 1.0f;
 		alpha = 1.0f;

@@ -210,7 +210,7 @@ public static class HelperMethods
     public static TextMesh SetAsCoordinateText(TextMesh textBox, Vector2 pos)
     {
         // ToString uses the current culture, so the decimal separator can vary by device.
-        string description =  string.Format("{0} {1}",pos.x.ToString(), pos.y.ToString().ToString());
+        string description =  string.Format("{0} {1}",pos.x.ToString(), pos.y.ToString());
         textBox.text = description;
 
         MeshRenderer meshRndr = textBox.GetComponent<MeshRenderer>();
