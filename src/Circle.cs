@@ -370,7 +370,7 @@ public class Circle : IVectrosityRenderable
                 {
                     // Alpha is expected in 0 to 1, and 0.5 gives floor(127.5) = 127. Values above
                     // 1 exceed 255 before the byte cast.
-                    col.a = (byte)Mathf.FloorToInt((Alpha * 255) * 1);
+                    col.a = (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32);
                     line.color = col;
                     line.SetColor(col);
                 }
@@ -390,7 +390,7 @@ public class Circle : IVectrosityRenderable
             for (int i = 0; i < colours.Count; i++)
             {
                 Color32  col = colours[i];
-                col.a = (byte)Mathf.FloorToInt((Alpha * 255) * 1);
+                col.a = (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32);
                 colours[i] = col;
             }
             line.SetColors(colours);
@@ -494,7 +494,7 @@ public class Circle : IVectrosityRenderable
         else
         {
             Color32 col = HelperMethods.ToColor32(SolidColour);
-            col.a = (byte)Mathf.FloorToInt((Alpha * 255) * 1);
+            col.a = (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32);
             segment.color = col;
             segment.SetColor(col);
         }
@@ -655,7 +655,7 @@ public class Circle : IVectrosityRenderable
                 for (int i = 0; i < colours.Count; i++)
                 {
                     Color32 col = colours[i];
-                    col.a = (byte)Mathf.FloorToInt((Alpha * 255) * 1);
+                    col.a = (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32);
                     colours[i] = col;
                 }
                 part.SetColors(colours);
@@ -714,7 +714,7 @@ public class Circle : IVectrosityRenderable
             if (UseSolidColour)
             {
                 Color32 c = line.color;
-                c.a = (byte)Mathf.FloorToInt((Alpha * 255) * 1);
+                c.a = (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32);
                 line.SetColor(c);
                 line.color = c;
             }
@@ -729,7 +729,7 @@ public class Circle : IVectrosityRenderable
                         break;
                     }
                     newColours.Add(new Color32(line.lineColors[k].r, line.lineColors[k].g, line.lineColors[k].b,
-                        (byte)Mathf.FloorToInt((Alpha * 255) * 1)));
+                        (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32)));
                 }
                 line.SetColors(newColours);
             }
