@@ -239,28 +239,28 @@ public class Circle : IVectrosityRenderable
 
         for (int i = 0; i < circleLines.Count; i++)
         {
-            VectorLine newMember = circleLines[i];
-            if (newMember == null)
+            VectorLine line = circleLines[i];
+            if (line == null)
             {
                 continue;
             }
-            newMember.drawTransform = data.parent;
+            line.drawTransform = data.parent;
             myCircleData.parent = data.parent;
             myCircleData.lineWidthWorld = data.lineWidthWorld;
-            newMember.lineWidth = data.LineWidthPixels;
-            newMember.smoothColor = data.smoothColour;
-            myCircleData.smoothColour = newMember.smoothColor;
+            line.lineWidth = data.LineWidthPixels;
+            line.smoothColor = data.smoothColour;
+            myCircleData.smoothColour = line.smoothColor;
             // Alpha must be stored before the read below, which takes it from the stored data.
             myCircleData.alpha = data.alpha;
-            if (data.useSolidColour && data != null && newMember != null)
+            if (data.useSolidColour && data != null && line != null)
             {
-                if (newMember.points3.Count > 0)
+                if (line.points3.Count > 0)
                 {
                     Color newCol = data.solidColour;
                     newCol.a = Alpha;
                     myCircleData.solidColour = newCol;
                     Color32 c = HelperMethods.ToColor32(newCol);
-                    newMember.SetColor(c);
+                    line.SetColor(c);
 
                 }
             }
@@ -344,14 +344,14 @@ public class Circle : IVectrosityRenderable
         {
             for (int i = 0; i < circleLines.Count; i++)
             {
-                VectorLine newMember = circleLines[i];
-                if (newMember != null)
+                VectorLine line = circleLines[i];
+                if (line != null)
                 {
                     // Deregistration must happen before Destroy, which nulls the reference and its
                     // name.
-                    VectrosityRendererInstance.DeRegisterVectrosityGameObject(new VectrosityRendererInstance.VectrosityRenderInfo(newMember.name, CircleType, null));
-                    VectorLine.Destroy(ref newMember);
-                    circleLines[i] = newMember;
+                    VectrosityRendererInstance.DeRegisterVectrosityGameObject(new VectrosityRendererInstance.VectrosityRenderInfo(line.name, CircleType, null));
+                    VectorLine.Destroy(ref line);
+                    circleLines[i] = line;
                 }
 
             }
