@@ -614,14 +614,14 @@ public class Circle : IVectrosityRenderable
 
             // The angles accumulate in floats, so the last step may fall just short of angleRads.
             // The distance check below decides how the arc is closed.
-            for (float segmentDegree = increments; segmentDegree <= angleRads; segmentDegree += increments)
+            for (float segmentRads = increments; segmentRads <= angleRads; segmentRads += increments)
             {
-                float angleydoo = segmentDegree * Mathf.Rad2Deg;
-                Vector2 newV2 = Quaternion.AngleAxis(angleydoo, Vector3.forward) * p1;
+                float segmentDegs = segmentRads * Mathf.Rad2Deg;
+                Vector2 newV2 = Quaternion.AngleAxis(segmentDegs, Vector3.forward) * p1;
                 out1.points.Add(new Vector3(newV2.x, newV2.y, Z));
                 widths.Add(LineWidthPixels);
                 //calculate next colour, [find left over hue red with this segment
-                colours.Add(HelperMethods.ToColor32(GetColour(endHueAngle - angleydoo)));
+                colours.Add(HelperMethods.ToColor32(GetColour(endHueAngle - segmentDegs)));
             }
 
             float distance = (nextEdge.p2 - HelperMethods.V3ToV2(Helper.GetLastMember<Vector3>(out1.points))).magnitude;
