@@ -175,7 +175,7 @@ public class Circle : IVectrosityRenderable
     #region IVectrosityRenderable implementation
     public int GetRenderIndex()
     {
-        return (int)Helper.ToInt(CircleType);
+        return Helper.ToInt(CircleType);
     }
 
     public void Draw()
@@ -239,28 +239,28 @@ public class Circle : IVectrosityRenderable
 
         for (int i = 0; i < circleLines.Count; i++)
         {
-            VectorLine newMember = circleLines[i];
-            if (newMember == null)
+            VectorLine line = circleLines[i];
+            if (line == null)
             {
                 continue;
             }
-            newMember.drawTransform = data.parent;
+            line.drawTransform = data.parent;
             myCircleData.parent = data.parent;
             myCircleData.lineWidthWorld = data.lineWidthWorld;
-            newMember.lineWidth = data.LineWidthPixels;
-            newMember.smoothColor = data.smoothColour;
-            myCircleData.smoothColour = newMember.smoothColor;
+            line.lineWidth = data.LineWidthPixels;
+            line.smoothColor = data.smoothColour;
+            myCircleData.smoothColour = line.smoothColor;
             // Alpha must be stored before the read below, which takes it from the stored data.
             myCircleData.alpha = data.alpha;
-            if (data.useSolidColour && data != null && newMember != null)
+            if (data.useSolidColour && data != null && line != null)
             {
-                if (newMember.points3.Count > 0)
+                if (line.points3.Count > 0)
                 {
                     Color newCol = data.solidColour;
                     newCol.a = Alpha;
                     myCircleData.solidColour = newCol;
                     Color32 c = HelperMethods.ToColor32(newCol);
-                    newMember.SetColor(c);
+                    line.SetColor(c);
 
                 }
             }
@@ -344,14 +344,14 @@ public class Circle : IVectrosityRenderable
         {
             for (int i = 0; i < circleLines.Count; i++)
             {
-                VectorLine newMember = circleLines[i];
-                if (newMember != null)
+                VectorLine line = circleLines[i];
+                if (line != null)
                 {
                     // Deregistration must happen before Destroy, which nulls the reference and its
                     // name.
-                    VectrosityRendererInstance.DeRegisterVectrosityGameObject(new VectrosityRendererInstance.VectrosityRenderInfo(newMember.name, CircleType, null));
-                    VectorLine.Destroy(ref newMember);
-                    circleLines[i] = newMember;
+                    VectrosityRendererInstance.DeRegisterVectrosityGameObject(new VectrosityRendererInstance.VectrosityRenderInfo(line.name, CircleType, null));
+                    VectorLine.Destroy(ref line);
+                    circleLines[i] = line;
                 }
 
             }
@@ -370,7 +370,7 @@ public class Circle : IVectrosityRenderable
                 {
                     // Alpha is expected in 0 to 1, and 0.5 gives floor(127.5) = 127. Values above
                     // 1 exceed 255 before the byte cast.
-                    col.a = (byte)Mathf.FloorToInt((Alpha * 255) * 1);
+                    col.a = (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32);
                     line.color = col;
                     line.SetColor(col);
                 }
@@ -390,7 +390,7 @@ public class Circle : IVectrosityRenderable
             for (int i = 0; i < colours.Count; i++)
             {
                 Color32  col = colours[i];
-                col.a = (byte)Mathf.FloorToInt((Alpha * 255) * 1);
+                col.a = (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32);
                 colours[i] = col;
             }
             line.SetColors(colours);
@@ -494,7 +494,7 @@ public class Circle : IVectrosityRenderable
         else
         {
             Color32 col = HelperMethods.ToColor32(SolidColour);
-            col.a = (byte)Mathf.FloorToInt((Alpha * 255) * 1);
+            col.a = (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32);
             segment.color = col;
             segment.SetColor(col);
         }
@@ -614,14 +614,14 @@ public class Circle : IVectrosityRenderable
 
             // The angles accumulate in floats, so the last step may fall just short of angleRads.
             // The distance check below decides how the arc is closed.
-            for (float segmentDegree = increments; segmentDegree <= angleRads; segmentDegree += increments)
+            for (float segmentRads = increments; segmentRads <= angleRads; segmentRads += increments)
             {
-                float angleydoo = segmentDegree * Mathf.Rad2Deg;
-                Vector2 newV2 = Quaternion.AngleAxis(angleydoo, Vector3.forward) * p1;
+                float segmentDegs = segmentRads * Mathf.Rad2Deg;
+                Vector2 newV2 = Quaternion.AngleAxis(segmentDegs, Vector3.forward) * p1;
                 out1.points.Add(new Vector3(newV2.x, newV2.y, Z));
                 widths.Add(LineWidthPixels);
                 //calculate next colour, [find left over hue red with this segment
-                colours.Add(HelperMethods.ToColor32(GetColour(endHueAngle - angleydoo)));
+                colours.Add(HelperMethods.ToColor32(GetColour(endHueAngle - segmentDegs)));
             }
 
             float distance = (nextEdge.p2 - HelperMethods.V3ToV2(Helper.GetLastMember<Vector3>(out1.points))).magnitude;
@@ -655,7 +655,7 @@ public class Circle : IVectrosityRenderable
                 for (int i = 0; i < colours.Count; i++)
                 {
                     Color32 col = colours[i];
-                    col.a = (byte)Mathf.FloorToInt((Alpha * 255) * 1);
+                    col.a = (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32);
                     colours[i] = col;
                 }
                 part.SetColors(colours);
@@ -714,7 +714,7 @@ public class Circle : IVectrosityRenderable
             if (UseSolidColour)
             {
                 Color32 c = line.color;
-                c.a = (byte)Mathf.FloorToInt((Alpha * 255) * 1);
+                c.a = (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32);
                 line.SetColor(c);
                 line.color = c;
             }
@@ -729,7 +729,7 @@ public class Circle : IVectrosityRenderable
                         break;
                     }
                     newColours.Add(new Color32(line.lineColors[k].r, line.lineColors[k].g, line.lineColors[k].b,
-                        (byte)Mathf.FloorToInt((Alpha * 255) * 1)));
+                        (byte)Mathf.FloorToInt(Alpha * HelperMethods.ColToCol32)));
                 }
                 line.SetColors(newColours);
             }
