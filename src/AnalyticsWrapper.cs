@@ -181,8 +181,7 @@ public static class AnalyticsWrapper
     public static void LevelStatusCompletedAnalytics(LevelID targetLevel)
     {
         // The game mode is part of the event name, so each mode reports under its own event.
-        string str = string.Format("{0}LevelCompleted", targetLevel.gameMode);
-        string eventName = str;
+        string eventName = string.Format("{0}LevelCompleted", targetLevel.gameMode);
         Dictionary<string, object> eventData = new Dictionary<string, object>();
         // levelIndex is zero-based. Index 0 is reported as "level1".
         eventData.Add("level", string.Format("level{0}", (targetLevel.levelIndex + 1)));
@@ -191,8 +190,7 @@ public static class AnalyticsWrapper
 
     public static void LevelStatusSkippedAnalytics(LevelID targetLevel)
     {
-        string str = string.Format("{0}LevelSkipped", targetLevel.gameMode);
-        string eventName = str;
+        string eventName = string.Format("{0}LevelSkipped", targetLevel.gameMode);
         Dictionary<string, object> eventData = new Dictionary<string, object>();
         eventData.Add("level", string.Format("level{0}", (targetLevel.levelIndex + 1)));
         Analytics.CustomEvent(eventName, eventData);
