@@ -23,7 +23,7 @@ public static class AdvertisementWrapper
         GenericRewardVideoErrorMessage = text["RewardVideoError"];
         RewardVideoNotAvailableMessage = text["NoRewardAdsAvailable"];
 
-        var modUnity = UnityAdsModule.GetInstance();
+        UnityAdsModule.GetInstance();
         var modAppodeal = AppodealAdsModule.GetInstance();
         modAppodeal.Init();
     }
