@@ -10,9 +10,9 @@ public sealed class CheckInternetConnectivity : MonoBehaviour
     {
         if (_instance == null)
         {
-            GameObject CCCObject = new GameObject("CheckInternetConnectivityObject");
-            _instance = CCCObject.AddComponent<CheckInternetConnectivity>();
-            DontDestroyOnLoad(CCCObject);
+            GameObject checkerObject = new GameObject("CheckInternetConnectivityObject");
+            _instance = checkerObject.AddComponent<CheckInternetConnectivity>();
+            DontDestroyOnLoad(checkerObject);
         }
         return CheckInternetConnectivity._instance;
     }
