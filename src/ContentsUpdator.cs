@@ -459,7 +459,7 @@ public sealed class ContentsUpdator : MonoBehaviour
 			
 			if(www.error == null && www.isDone)
 			{
-				var getter = AssetBundleCacheInfo.Create(null, downloadURL, string.Empty, version);
+				var cacheInfo = AssetBundleCacheInfo.Create(null, downloadURL, string.Empty, version);
 				
 				Object[] levels = LoadFromAssetBundle<LevelScriptableObject>(www.assetBundle);
 				Object[] prizeCollections = LoadFromAssetBundle<PrizesScriptableObject>(www.assetBundle);
@@ -467,17 +467,17 @@ public sealed class ContentsUpdator : MonoBehaviour
 
 				if(levels != null && levels.Length > 0)
 				{
-					Storage.Save("CACHE.Levels", getter);
+					Storage.Save("CACHE.Levels", cacheInfo);
 				}
 				
 				if(prizeCollections != null && prizeCollections.Length > 0)
 				{
-					Storage.Save("CACHE.Prize", getter);
+					Storage.Save("CACHE.Prize", cacheInfo);
 				}
 				
 				if(jsonDatabase != null && jsonDatabase.Length > 0)
 				{
-					Storage.Save("CACHE.JsonDatabase", getter);
+					Storage.Save("CACHE.JsonDatabase", cacheInfo);
 				}
 				
 				afterAction(new object[]{DownloadFileResultTraits.Ok, version, levels, prizeCollections, jsonDatabase});
