@@ -16,34 +16,34 @@ public abstract class SerializedDictionary<TypeIn, TypeOut> : Helper.Serializabl
     /// <summary>
     /// Returns false with the default value when the dictionary is null, instead of throwing.
     /// </summary>
-    public bool TryGetValue(TypeIn messIn, out TypeOut outStr)
+    public bool TryGetValue(TypeIn key, out TypeOut value)
     {
-        outStr = default(TypeOut);
-        return _Dictionary != null ? _Dictionary.TryGetValue(messIn, out outStr) : false;
+        value = default(TypeOut);
+        return _Dictionary != null ? _Dictionary.TryGetValue(key, out value) : false;
     }
 
     /// <summary>
     /// Adding a key that is already present throws, as with Dictionary.Add.
     /// </summary>
-    public void Add(TypeIn panelType, TypeOut outStr)
+    public void Add(TypeIn key, TypeOut value)
     {
         if (Assert)
         {
-            _Dictionary.Add(panelType, outStr);
+            _Dictionary.Add(key, value);
         }
     }
 
-    public void Remove(TypeIn panelType)
+    public void Remove(TypeIn key)
     {
         if (Assert)
         {
-            _Dictionary.Remove(panelType);
+            _Dictionary.Remove(key);
         }
     }
 
-    public bool ContainsKey(TypeIn panelType)
+    public bool ContainsKey(TypeIn key)
     {
-        return Assert ? _Dictionary.ContainsKey(panelType) : false;
+        return Assert ? _Dictionary.ContainsKey(key) : false;
     }
 
     public void Clear()
