@@ -13,37 +13,37 @@ namespace Tools
         public static ResourceType GetResource<ResourceType>(string path) where ResourceType : UnityEngine.Object
         {
             // Resources.Load returns null for a missing path. A cast to the wrong type throws.
-            ResourceType type = (ResourceType)Resources.Load(path);
-            return type;
+            ResourceType resource = (ResourceType)Resources.Load(path);
+            return resource;
         }
 
         public static void AddResourceToList<ResourceType>(List<ResourceType> OUT, string path) where ResourceType : UnityEngine.Object
         {
-            ResourceType type = GetResource<ResourceType>(path);
-            if (type != null)
+            ResourceType resource = GetResource<ResourceType>(path);
+            if (resource != null)
             {
                 // OUT is passed by value, so a list created here never reaches the caller. The
                 // caller must pass a list that already exists.
                 OUT = HelperMethods.InstantiateListIfNeeded(OUT);
-                OUT.Add(type);
+                OUT.Add(resource);
             }
         }
 
         public static ResourceType[] GetAllResourcesAtPath<ResourceType>(string path) where ResourceType : UnityEngine.Object
         {
             // Returns an empty array, not null, when nothing of this type is at the path.
-            ResourceType[] resManager = Resources.LoadAll<ResourceType>(path);
-            return resManager;
+            ResourceType[] resources = Resources.LoadAll<ResourceType>(path);
+            return resources;
         }
 
         public static void AddAllResourcesAtPathToList<ResourceType>(List<ResourceType> OUT, string path) where ResourceType : UnityEngine.Object
         {
-            ResourceType[] resManager = GetAllResourcesAtPath<ResourceType>(path);
-            if(resManager != null)
+            ResourceType[] resources = GetAllResourcesAtPath<ResourceType>(path);
+            if(resources != null)
             {
                 // As above, a list created here is lost to the caller.
                 OUT = HelperMethods.InstantiateListIfNeeded(OUT);
-                OUT.AddRange(resManager);
+                OUT.AddRange(resources);
             }
         }
     }
