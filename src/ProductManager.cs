@@ -305,18 +305,18 @@ public class ProductManager : AssetManager
 			return 0;
 		}
 		
-		int _min = 0;
+		int _unlockedCount = 0;
 		for (int i = 0; i < assets.Count; ++i)
 		{
 			// This looks up by the asset's own Index, not by its position in the list.
 			ProductSaveData _data = GetPreloadedProductSave(assets[i].Index);
 			if (_data != null && _data.Unlocked == true)
 			{
-				_min += 1;
+				_unlockedCount += 1;
 			}
 		}
 		
-		return _min;
+		return _unlockedCount;
 	}
 	
 	/// <summary>
@@ -604,7 +604,7 @@ public class ProductManager : AssetManager
 			return;
 		}
 		
-		int _minUnlocked = 0;
+		int _unlockedCount = 0;
 		ProductManager.ProductPageSettings _ppSettings = GetProductPageOptions();
 		List<int> _newlyUnlockedProducts = null;
 
@@ -668,11 +668,11 @@ public class ProductManager : AssetManager
 					// has not been unlocked is locked.
 				break;
 				case Constants.ProductSaveState.kUnlocked:
-					// _minUnlocked is counted here but is not used after the loop.
-					_minUnlocked += 1;
+					// _unlockedCount is counted here but is not used after the loop.
+					_unlockedCount += 1;
 				break;
 				case Constants.ProductSaveState.kSelected:
-					_minUnlocked += 1; // Selected is always unlocked..
+					_unlockedCount += 1; // Selected is always unlocked..
 				break;
 			}
 		}
