@@ -182,9 +182,9 @@ public class UIPulseAlpha : MonoBehaviour {
             // At the end of a leg, min and max are swapped and Init recomputes deltaAlpha and
             // resets timeElapsed, so the same tween runs the other way.
             if (timeElapsed >= pulseInterval) {
-                float oldMax = minAlpha;
+                float oldMin = minAlpha;
                 minAlpha = maxAlpha;
-                maxAlpha = oldMax;
+                maxAlpha = oldMin;
                 Init();
                 tween = new TweenVar(1.0f, 0.0f, pulseInterval, easeType);
                 tweenIn = !tweenIn;
