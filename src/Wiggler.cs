@@ -48,7 +48,7 @@ public class Wiggler : MonoBehaviour {
 
         while (wiggleCount < wiggleXtimes) {
             float newZRot = 0;
-            int swingCount = 0; //number of ticks that has elapsed
+            int tickCount = 0; //number of ticks that has elapsed
             // One swing is a full sine period. The phase grows by deltaTime times speed, so at
             // speed 20 a swing lasts about 0.31 seconds.
             while (timePassed < Mathf.PI * 2) {
@@ -57,7 +57,7 @@ public class Wiggler : MonoBehaviour {
                 newZRot = rotateAngleMagTemp * Mathf.Sin((float)timePassed); // rotate according to sine
                 transform.rotation = Quaternion.Euler(0, 0, newZRot);
                 timePassed += Time.deltaTime * speed;
-                swingCount++;
+                tickCount++;
             }
 
             transform.rotation = Quaternion.identity; //reset rotation
