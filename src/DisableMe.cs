@@ -354,13 +354,13 @@ public class DisableMe : MonoBehaviour
 
 		if (m_canvases != null)
 		{
-			foreach(Canvas _copycat in m_canvases)
+			foreach(Canvas _canvas in m_canvases)
 			{
-				if (_copycat != null)
+				if (_canvas != null)
 				{
 					// Canvases are taken from the hierarchy in Start and switched together with
 					// the components. Canvases destroyed since then are skipped.
-					_copycat.enabled = set;
+					_canvas.enabled = set;
 				}
 			}
 		}
