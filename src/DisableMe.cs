@@ -423,7 +423,7 @@ public class DisableMe : MonoBehaviour
 
 	bool AssertComponent(MonoBehaviour component)
 	{
-		bool _containsText = true;
+		bool _notIgnoredText = true;
 		// If it's a text component and we would like to ignore text
 		// don't disable it.
 		if (m_ignoreText)
@@ -431,13 +431,13 @@ public class DisableMe : MonoBehaviour
 			// This matches only the exact Text type. Subclasses of Text are still disabled.
 			if (component.GetType() == typeof(Text))
 			{
-				_containsText = false; // Dont disable....
+				_notIgnoredText = false; // Dont disable....
 			}
 		}
 
 		// The component never disables itself, because that would stop its Update from ever
 		// turning things back on.
-		return component != null && component != this && _containsText;
+		return component != null && component != this && _notIgnoredText;
 	}
 
 	void OnDestroy()
